@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Vellenor;
+
+internal sealed record TileRowItem(FilesTab Tab, List<FileRow> Files, double Width);
+
+internal class TileRow : StackPanel
+{
+    public TileRow()
+    {
+        Orientation = System.Windows.Controls.Orientation.Horizontal;
+        Margin = new Thickness(0, 0, 0, 14);
+
+        DataContextChanged += (_, _) => Fill();
+        Loaded += (_, _) => Fill();
+        Unloaded += (_, _) =>
+        {
+            foreach (var tile in Children.OfType<FileTile>())
+                tile.Show(null, null, 0);
+        };
+    }
+
+    void Fill()
+    {
+        if (DataContext is not TileRowItem tri)
+        {
+            foreach (var tile in Children.OfType<FileTile>())
+                tile.Show(null, null, 0);
+            return;
+        }
+
+        // Tiles are only added, never removed; surplus ones stay collapsed and cleared for reuse.
+        while (Children.Count < tri.Files.Count)
+            Children.Add(new FileTile());
+
+        for (var i = 0; i < Children.Count; i++)
+        {
+            var tile = (FileTile)Children[i];
+            tile.Visibility = i < tri.Files.Count ? Visibility.Visible : Visibility.Collapsed;
+            tile.Show(i < tri.Files.Count ? tri.Files[i] : null, tri.Tab, tri.Width);
+            // Only the last visible tile lacks the 14 gap: three files give 14, 14, 0.
+            tile.Margin = new Thickness(0, 0, i < tri.Files.Count - 1 ? 14 : 0, 0);
+        }
+
+        // Fill also runs on rebinding while off screen; the tab hears only when loaded.
+        if (IsLoaded)
+            tri.Tab.Shown(tri);
+    }
+}
