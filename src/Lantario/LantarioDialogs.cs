@@ -9,7 +9,7 @@ namespace Lantario;
 /// own window still wears the parent's colors, picks up its title bar, and stays with it by z order,
 /// so to the person it is the application asking.
 /// </summary>
-public static class LantarioDialogs
+public static partial class LantarioDialogs
 {
     class FormWindow : Window
     {

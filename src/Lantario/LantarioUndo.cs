@@ -2,10 +2,6 @@ namespace Lantario;
 
 using System.Windows;
 
-/// <summary>One undoable step: running it puts things back and returns the step that reverses
-/// it, or null when there is nothing to reverse.</summary>
-public delegate LantarioStep? LantarioStep();
-
 /// <summary>
 /// What Ctrl+Z is worth: one stack of steps for the whole program, each one knowing how to put
 /// things back itself, with a matching redo stack.

@@ -242,7 +242,7 @@ public static class LantarioOpen
 /// <summary>
 /// The system's own file dialogs, plus simple question and text prompts.
 /// </summary>
-public static class LantarioDialogs
+public static partial class LantarioDialogs
 {
     /// <summary>The platform's file chooser. <paramref name="filter"/> uses the familiar
     /// "Name|*.ext|..." form. Null when the person cancels.</summary>
@@ -278,28 +278,6 @@ public static class LantarioDialogs
         stack.Children.Add(Buttons(buttons, @default, destructive, i => { chosen = i; window.DialogResult = true; }));
         window.ShowDialog();
         return chosen;
-    }
-
-    /// <summary>One line of text and two answers, returning the text, or null when the person
-    /// cancels.</summary>
-    public static string? AskText(Window? owner, string heading, string body, string ok = "OK", string initial = "", bool password = false)
-    {
-        var window = Dialog(owner, heading);
-        var stack = (StackPanel)window.Content;
-        if (body.Length > 0) stack.Children.Add(new TextBlock { Text = body, TextWrapping = TextWrapping.Wrap, Margin = new(0, 0, 0, 12) });
-        Control entry = password ? new PasswordBox() : new TextBox { Text = initial };
-        entry.Margin = new(0, 0, 0, 16);
-        stack.Children.Add(entry);
-        bool accepted = false;
-        // Index 1 is the OK button and also the default, so Enter accepts; Cancel or closing the
-        // window yields null.
-        stack.Children.Add(Buttons(new[] { "Cancel", ok }, 1, -1, i => { accepted = i == 1; window.DialogResult = accepted; }));
-        // Focus is set once the dialog is loaded, because the entry cannot take focus before it is
-        // shown.
-        window.Loaded += (_, _) => entry.Focus();
-        window.ShowDialog();
-        if (!accepted) return null;
-        return entry is PasswordBox p ? p.Password : ((TextBox)entry).Text;
     }
 
     static Window Dialog(Window? owner, string heading)
