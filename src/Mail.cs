@@ -15,7 +15,7 @@ public sealed class Row
         [JsonPropertyName("thread")]
         public string Thread { get; set; } = "";
 
-        /// <summary>The ids of the thread's messages, oldest first, so the last is the one to answer.</summary>
+        /// <summary>The ids of the thread's messages; the last is the one a reply answers.</summary>
         [JsonPropertyName("messages")]
         [JsonConverter(typeof(LantarioNullAsEmpty<List<string>>))]
         public List<string> Messages { get; set; } = new List<string>();
@@ -122,7 +122,7 @@ public sealed class Reading
 /// <summary>One file a message carries.</summary>
 public sealed class Attachment
 {
-        /// <summary>Its place in the message, which the worker asks for it by.</summary>
+        /// <summary>Its place in the message: the worker fetches it by this.</summary>
         [JsonPropertyName("index")]
         public long Index { get; set; }
 
