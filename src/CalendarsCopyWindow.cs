@@ -138,7 +138,7 @@ internal class CalendarsCopyWindow : CopyKindWindow
     }
 
     /// <summary>Deletions are only passed on when the two accounts are kept in step.</summary>
-    protected override void HowChanged() => deletions.IsEnabled = how?.How is CopyHow.Once or CopyHow.Sync;
+    protected override void HowChanged() => deletions.IsEnabled = how?.How is CopyHow.Continuous or CopyHow.Sync;
 
     private void Which()
     {
@@ -306,7 +306,7 @@ internal class CalendarsCopyWindow : CopyKindWindow
         request.MoveEvents = how == CopyHow.Move;
         // Keeping in step and passing on deletions never apply to a single event. Deletions also
         // need Keep, whatever the tick box shows.
-        request.Keep = how is CopyHow.Once or CopyHow.Sync && !single;
+        request.Keep = how is CopyHow.Continuous or CopyHow.Sync && !single;
         // Both directions are only asked for under Sync.
         request.Both = how == CopyHow.Sync && !single;
         request.Deletions = deletions.IsChecked == true && request.Keep;

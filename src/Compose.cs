@@ -454,7 +454,8 @@ class Compose : Window
 		},
 		s => subject.Text = s,
 		(path, name) => { files.Add(path); names[path] = name; ShowFiles(); },
-		id => int.TryParse(id, out var i) && i >= 0 && i < files.Count ? files[i] : null);
+		// Ids handed out here are indexes; an add-in's own attach hands out the stored file's path.
+		id => int.TryParse(id, out var i) ? (i >= 0 && i < files.Count ? files[i] : null) : files.Contains(id) ? id : null);
 
 	/// <summary>A plain message's text, as the editor holds it: the common case, a message written
 	/// here without any formatting in it, which is sent as it is written.</summary>

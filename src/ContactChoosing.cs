@@ -13,7 +13,7 @@ internal static class ContactChoosing
     public static int Waiting(Status s, string copy) =>
         s.ContactChoices.Count(c => c.Copy == copy);
 
-    public static UIElement Line(string text)
+    public static FrameworkElement Line(string text)
     {
         var panel = new DockPanel { Margin = new Thickness(0, 2, 0, 2) };
         var icon = Ui.Icon("\uE716", Ui.Font(12), Ui.Caution);

@@ -73,7 +73,7 @@ internal class ContactsCopyWindow : CopyKindWindow
     }
 
     protected override void HowChanged() =>
-        deletions.IsEnabled = how?.How is CopyHow.Move or CopyHow.Sync;
+        deletions.IsEnabled = how?.How is CopyHow.Continuous or CopyHow.Sync;
 
     protected override void ChoicesLoaded()
     {
@@ -120,9 +120,9 @@ internal class ContactsCopyWindow : CopyKindWindow
         // sent.
         r.OtherContacts = others.IsChecked == true && chosen.IsChecked != true && (choices?.OtherContacts ?? 0) > 0;
         r.MoveContacts = how == CopyHow.Move;
-        r.Keep = how is CopyHow.Move or CopyHow.Sync;
+        r.Keep = how is CopyHow.Continuous or CopyHow.Sync;
         r.Both = how == CopyHow.Sync;
-        // Deletions apply only to Move or Sync; the box may still be ticked from an earlier choice
+        // Deletions apply only to Continuous or Sync; the box may still be ticked from an earlier choice
         // while disabled, so it is checked against Keep again here.
         r.Deletions = deletions.IsChecked == true && r.Keep;
         r.ContactGroups = copyGroups.IsChecked == true;

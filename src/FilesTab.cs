@@ -122,7 +122,7 @@ internal class FilesTab : Grid
         VirtualizingPanel.SetVirtualizationMode(grid, VirtualizationMode.Recycling);
         VirtualizingPanel.SetScrollUnit(grid, ScrollUnit.Item);
         VirtualizingPanel.SetCacheLength(grid, new VirtualizationCacheLength(1, 2));
-        VirtualizingPanel.SetCacheLengthUnit(grid, VirtualizationCacheLengthUnit.Viewport);
+        VirtualizingPanel.SetCacheLengthUnit(grid, VirtualizationCacheLengthUnit.Page);
         ScrollViewer.SetCanContentScroll(grid, true);
         ScrollViewer.SetHorizontalScrollBarVisibility(grid, ScrollBarVisibility.Disabled);
         var plain = new Style(typeof(ListBoxItem));

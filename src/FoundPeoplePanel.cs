@@ -55,9 +55,9 @@ internal class FoundPeoplePanel : DockPanel
 	private string chosen = "";
 	private bool adding;
 
-	public FoundPeoplePanel(PeopleInMailWindow d, MainWindow w, bool businesses)
+	public FoundPeoplePanel(PeopleInMailWindow d, MainWindow w, bool business = false)
 	{
-		this.d = d; this.w = w; this.businesses = businesses;
+		this.d = d; this.w = w; this.businesses = business;
 		var c = w.Status.People;
 		foreach (var item in new[] { "Closest first", "Most recent first", "Most mail first", "Most sent to them", "Most from them", "Most likely a person", "By name" }) order.Items.Add(new ComboBoxItem { Content = item });
 		order.SelectedIndex = 0;
@@ -71,7 +71,7 @@ internal class FoundPeoplePanel : DockPanel
 		// Grouping only redraws the rows it already has, without asking again.
 		byCompany.Click += (_, _) => Draw();
 		search.TextChanged += async (_, _) => await Load();
-		minSent = c.MinSent; minReceived = c.MinReceived; minLikely = c.MinLikely;
+		minSent = (int)c.MinSent; minReceived = (int)c.MinReceived; minLikely = (int)c.MinLikely;
 		wroteBack.IsChecked = c.WroteBack;
 		// The thresholds and this tick are saved as settings, while the other filters only reload.
 		wroteBack.Click += async (_, _) => await BarChanged();

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
-using Merging;
+using static Vellenor.Merging;
 
 namespace Vellenor;
 
@@ -102,7 +102,7 @@ internal class LinkedInPanel : DockPanel
         var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "LinkedIn export|*.zip;*.csv|All files|*.*", Title = "Choose the LinkedIn export: the zip LinkedIn sent, or Connections.csv alone" };
         if (dialog.ShowDialog(d) != true) return;
         path = dialog.FileName;
-        file.Text = Path.GetFileName(path);
+        file.Text = System.IO.Path.GetFileName(path);
         matched = null;
         said.Visibility = Visibility.Collapsed;
         _ = Match();

@@ -43,7 +43,7 @@ internal class PeopleInMailWindow : Window
             "People you have exchanged mail with who are not in your contacts yet. Their "
             + "names, phone numbers, job titles and addresses come from their email "
             + "signatures. Tick the people you want and press Add to put them in your "
-            + "contacts. Nothing leaves this computer.", wrap: false));
+            + "contacts. Nothing leaves this computer."));
         header.Margin = new Thickness(0, 0, 0, 8);
 
         DockPanel.SetDock(header, Dock.Top);

@@ -100,6 +100,8 @@ internal class PeopleSettingsPanel : ScrollViewer
 		rulesBox.Children.Clear();
 		for (int index = 0; index < settings.Rules.Count; index++)
 		{
+			// The handlers below keep this pass's own copy; the loop variable is one for all passes.
+			int at = index;
 			AddRule r = settings.Rules[index];
 			StackPanel group = new() { Margin = new Thickness(0, 0, 0, 8) };
 			if (index > 0) group.Children.Add(new Separator { Margin = new Thickness(0, 4, 0, 8) });
@@ -199,7 +201,7 @@ internal class PeopleSettingsPanel : ScrollViewer
 				// The undo mark is taken before the add, so that OfferUndo covers exactly what
 				// this add changed.
 				long mark = w.UndoMark;
-				(AddedPeople? added, string? bad) = await w.TryAsk(v => WorkerApi.AddRuleNowAsync(v, new AddRuleNowRequest { Index = index }));
+				(AddedPeople? added, string? bad) = await w.TryAsk(v => WorkerApi.AddRuleNowAsync(v, new AddRuleNowRequest { Index = at }));
 
 				if (added != null)
 				{
@@ -225,7 +227,7 @@ internal class PeopleSettingsPanel : ScrollViewer
 			{
 				// The index is captured by each group's handlers, so every group is drawn again
 				// after a removal to give the rules after it their new positions.
-				settings.Rules.RemoveAt(index);
+				settings.Rules.RemoveAt(at);
 				DrawRules();
 				Save();
 			});

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Vellenor.core;
 using Lantario;
 using Forms = System.Windows.Forms;
 

@@ -589,8 +589,16 @@ internal static class Ui
 
 	/// <summary>The choice a list of options stands for, or [fallback] when the
 	/// chosen entry carries no value of that type.</summary>
-	public static T Chosen<T>(ComboBox box, T fallback) =>
+	public static T Chosen<T>(this ComboBox box, T fallback) =>
 		box.SelectedItem is ComboBoxItem i && i.Tag is T v ? v : fallback;
+	public static string Chosen(ComboBox box) => Chosen(box, "");
+
+	/// <summary>Dock an element in its DockPanel, returning it so it can be added in one go.</summary>
+	public static T Dock<T>(this T element, System.Windows.Controls.Dock side = System.Windows.Controls.Dock.Top) where T : UIElement
+	{
+		DockPanel.SetDock(element, side);
+		return element;
+	}
 
 	/// <summary>A drop-down list from value/label pairs. The value is kept on
 	/// each entry, so reading it back never depends on the label shown.</summary>
