@@ -122,7 +122,7 @@ internal class AddressField : Grid
 
     /// <summary>"Name &lt;address&gt;"; a name with a comma is quoted, so that Split keeps it whole.</summary>
     static string Shown(Suggestion s) =>
-        s.Name.Length == 0 ? s.Email
-        : s.Name.Contains(',') ? $"\"{s.Name.Replace("\"", "")}\" <{s.Email}>"
-        : $"{s.Name} <{s.Email}>";
+        s.Name.Length == 0 ? s.Address
+        : s.Name.Contains(',') ? $"\"{s.Name.Replace("\"", "")}\" <{s.Address}>"
+        : $"{s.Name} <{s.Address}>";
 }
