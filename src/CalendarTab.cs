@@ -98,9 +98,7 @@ internal sealed class CalendarTab : DockPanel
         var ask = ++asked;
         var request = new CalendarViewRequest
         {
-            Emails = w.Status.Accounts.Where(a => a.Dir != "" && MainWindow.Keeps(a, "calendars")).Select(a => a.Email).ToList(),
-            View = Appearance.CalendarSpan,
-            Date = day.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
+            View = Appearance.CalendarSpan, Date = day.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
         };
         var view = await w.Ask(v => WorkerApi.CalendarViewAsync(v, request));
         // A failure keeps what is shown; its problem is already on the window.

@@ -111,11 +111,13 @@ internal sealed class ContactsTab : Grid
         var card = await w.Ask(v => WorkerApi.ContactAsync(v,
             new ContactRequest { Email = email, ResourceName = resourceName }));
         if (ask != opened || card == null) return;
-        // The avatar is keyed on "Name <address>" when the contact has an address, as mail keys it.
+        // The avatar is keyed on the contact's first address as mail keys its sender: "Name <address>",
+        // or the bare address when there is no name.
         var row = rows.Find(r => r.ResourceName == resourceName);
         var address = row?.Emails.Split(' ')[0] ?? "";
-        var from = address.Length > 0 ? (row!.Name + " <" + address + ">").Trim() : row?.Name ?? "";
-        open.Content = new ContactEditor(w, this, Format.Recast<ContactEdit>(card), card.Photo, from);
+        var from = address.Length == 0 ? row?.Name ?? ""
+            : row!.Name.Length > 0 ? row.Name + " <" + address + ">" : address;
+        open.Content = new ContactEditor(w, this, card.Contact, card.Photo, from);
     }
 
     /// <summary>An empty editor: a contact without a resource name is created on save.</summary>

@@ -25,7 +25,8 @@ internal sealed class FileThumbs
     private readonly List<FileRow> ahead = [];
     private bool asking;
 
-    private static string Key(FileRow f) => f.Account + "\n" + f.Message + "\n" + f.Index;
+    private static string Key(FileRow f) => Key(f.Account, f.Message, f.Index);
+    private static string Key(string account, string message, long index) => account + "\n" + message + "\n" + index;
 
     /// <summary>Hands the file's thumbnail to show, now if it is known and otherwise when it
     /// arrives; null when the file has none.</summary>
@@ -43,7 +44,7 @@ internal sealed class FileThumbs
     {
         var app = (LantarioApp)Application.Current;
         var got = await app.Ask(() => WorkerApi.FileThumbnailAsync(app.Lantario,
-            new FileThumbnailRequest { Email = f.Account, Id = f.Message, Index = f.Index }), _ => { });
+            new FileThumbnailRequest { Account = f.Account, Message = f.Message, Index = f.Index }), _ => { });
         // Decoding is not cheap, and a tile is not allowed to slow the scroll.
         var image = got == null ? null : await Task.Run(() => Image(got.Thumb));
         Arrived(key, got == null, image);
@@ -76,10 +77,10 @@ internal sealed class FileThumbs
             var app = (LantarioApp)Application.Current;
             var got = await app.Ask(() => WorkerApi.FileThumbnailsAsync(app.Lantario, new FileThumbnailsRequest
             {
-                Files = files.Select(f => new FileRef { Email = f.Account, Id = f.Message, Index = f.Index }).ToList()
+                Files = files.Select(f => new FileRef { Account = f.Account, Message = f.Message, Index = f.Index }).ToList()
             }), _ => { });
             Dictionary<string, ImageSource?> images = got == null ? new() : await Task.Run(() =>
-                got.ToDictionary(t => t.Email + "\n" + t.Id + "\n" + t.Index, t => Image(t.Thumb)));
+                got.ToDictionary(t => Key(t.Account, t.Message, t.Index), t => Image(t.Thumb)));
             // A file the answer leaves out has no thumbnail, unless the whole request failed.
             foreach (var f in files)
                 Arrived(Key(f), got == null, images.GetValueOrDefault(Key(f)));
