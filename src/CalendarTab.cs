@@ -52,6 +52,7 @@ internal sealed class CalendarTab : DockPanel
         DockPanel.SetDock(moves, Dock.Left);
         head.Children.Add(moves);
 
+        // The chips share one panel, which makes them one group of radio buttons.
         var right = new StackPanel { Orientation = Orientation.Horizontal };
         foreach (var (span, label) in Spans)
         {
