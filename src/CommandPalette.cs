@@ -22,7 +22,7 @@ class CommandPalette : Window
     Palette? found;
     int asked;
 
-    static readonly (string Title, string Key, string Command)[] Commands =
+    internal static readonly (string Title, string Key, string Command)[] Commands =
     {
         ("New Message", "c", "compose"), ("Reply", "r", "reply"), ("Reply All", "a", "replyAll"),
         ("Forward", "f", "forward"), ("Archive", "e", "archive"), ("Delete", "#", "trash"),

@@ -1,7 +1,11 @@
 using System;
 using System.Linq;
+using System.Text.Json;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using Lantario;
 
 namespace Vellenor;
 
@@ -47,7 +51,7 @@ public partial class MainWindow : Lantario.LantarioWindow
             case var m when m == "previous" || m == "next":
                 {
                     // Moves the selection one row up or down the list, and gives that row focus.
-                    var ordered = items.Where(i => (i is Aisle) == (m == "previous")).ToList();
+                    var ordered = items.Where(i => i is not Aisle).ToList();
                     if (ordered.Count == 0) break;
                     var at = messages.SelectedItem as MessageItem;
                     // -1 means nothing usable is selected, so the step above falls back to row 0.
@@ -84,7 +88,7 @@ public partial class MainWindow : Lantario.LantarioWindow
                     // Answers the last message of the thread, or the row's own id when the thread
                     // lists no messages.
                     var id = row.Messages.LastOrDefault() ?? row.Id;
-                    var answer = await Ask(v => WorkerApi.AnswerAsync(v, new AnswerRequest { Email = row.Account, Id = id, How = c }), null);
+                    var answer = await Ask(v => WorkerApi.AnswerAsync(v, new AnswerRequest { Email = row.Account, Id = id, Kind = c }), null);
                     // A null answer opens no compose window.
                     if (answer != null) new Compose(this, row.Account, answer).Show();
                     break;
@@ -110,5 +114,235 @@ public partial class MainWindow : Lantario.LantarioWindow
                     break;
                 }
         }
+    }
+
+    Status status = new();
+    readonly TabControl Tabs = new();
+    readonly ContactsTab contacts;
+    readonly CalendarTab calendar;
+    SettingsWindow? settings;
+    // Whether the welcome screen is up; null until the first state decides.
+    bool? welcome;
+    // The arrivals already announced, so each one is announced once.
+    readonly HashSet<string> announced = [];
+    // The keys as the palette names them: "c", "I" for Shift+I, "g i" for g then i.
+    readonly Dictionary<string, string> keys = [];
+    string typedSoFar = "";
+
+    public MainWindow()
+    {
+        InitializeComponent();
+        Theme.Apply();
+        TextScale.Start();
+        App.DarkChanged += _ => Theme.Apply();
+        contacts = new ContactsTab(this);
+        calendar = new CalendarTab(this);
+        Tabs.Items.Add(new TabItem { Header = "Mail", Content = MailTab() });
+        Tabs.Items.Add(new TabItem { Header = "Contacts", Content = contacts });
+        Tabs.Items.Add(new TabItem { Header = "Calendar", Content = calendar });
+        Tabs.Items.Add(new TabItem { Header = "Files", Content = new FilesTab(this) });
+        foreach (var (_, key, command) in CommandPalette.Commands)
+            if (key.Length > 0) keys[key.StartsWith("Shift+") ? key["Shift+".Length..] : key] = command;
+        PreviewTextInput += Typed;
+        InputBindings.Add(new KeyBinding(new LantarioCommand(() => Palette("palette")), Key.K, ModifierKeys.Control));
+        App.OnState(Got);
+    }
+
+    /// <summary>The worker's state as last heard. Never null.</summary>
+    public Status Status => status;
+
+    void Got(JsonElement state)
+    {
+        status = WorkerApi.ReadState(state);
+        PdfSaveDriver.Update(this);
+        settings?.Changed(status);
+        calendar.Note.Refresh();
+        // Rebuilt only when having accounts changes, so what is on screen keeps its place.
+        bool none = status.Accounts.Count == 0;
+        if (none != welcome)
+        {
+            welcome = none;
+            if (none) ShowWelcome();
+            else { Body = Tabs; _ = LoadAddins(); }
+        }
+        if (!none) MailState();
+        foreach (var a in status.Arrivals)
+        {
+            var id = a.Account + "/" + a.Id;
+            if (!announced.Add(id)) continue;
+            App.Notify(id, a.From, a.Subject, null, () => { App.Activate(); OpenThread(a.Account, a.Thread, a.Subject); });
+        }
+    }
+
+    async void ShowWelcome()
+    {
+        var presets = await Ask(v => WorkerApi.ImapPresetsAsync(v)) ?? [];
+        // An account may have come while the presets were on their way.
+        // No state says whether Google sign-in is offered, so it always is.
+        if (welcome == true) Body = new WelcomePanel(this, true, status.Microsoft, presets);
+    }
+
+    /// <summary>One request; a failure is shown on this window (or by <paramref name="failed"/>)
+    /// and gives null.</summary>
+    public async Task<T?> Ask<T>(Func<LantarioClient, Task<T>> request, Action<string>? failed = null)
+    {
+        var value = await App.Ask(() => request(App.Lantario), failed ?? Problem);
+        Keep(value);
+        return value;
+    }
+
+    /// <summary>One request whose failure the caller shows: error is null on success.</summary>
+    public async Task<(T? value, string? error)> TryAsk<T>(Func<LantarioClient, Task<T>> request)
+    {
+        try
+        {
+            var value = await request(App.Lantario);
+            Keep(value);
+            return (value, null);
+        }
+        catch (LantarioException e) { return (default, e.Message); }
+        catch (OperationCanceledException e) { return (default, e.Message); }
+    }
+
+    // A Status in a reply is the whole state, so windows that redraw straight after a request
+    // read it at once rather than after the next event.
+    void Keep<T>(T value) { if (value is Status s) status = s; }
+
+    /// <summary>The mail accounts.</summary>
+    public List<string> MailAccounts() => Ready("mail");
+
+    /// <summary>The accounts with a copy on this computer, done choosing, that keep this part
+    /// ("mail", "contacts" or "calendars").</summary>
+    public List<string> Ready(string part) =>
+        status.Accounts.Where(a => a.Dir.Length > 0 && a.State != "choosing" && Keeps(a, part)).Select(a => a.Email).ToList();
+
+    public static bool Keeps(AccountStatus a, string part) => part switch
+    {
+        "mail" => a.Parts.Mail,
+        "contacts" => a.Parts.Contacts,
+        "calendars" => a.Parts.Calendars,
+        _ => false,
+    };
+
+    /// <summary>Taken before a change, so that OfferUndo offers exactly what came after it.</summary>
+    public long UndoMark => status.Undo.Seq;
+
+    /// <summary>Raised when an undo or redo step has gone through.</summary>
+    public event Action? HistoryStepped;
+
+    /// <summary>Offers to undo what the worker has done since <paramref name="mark"/>, on
+    /// <paramref name="owner"/>'s toast or the active window's. True when there was something.</summary>
+    public async Task<bool> OfferUndo(long mark, Window? owner = null)
+    {
+        // The worker's own count says whether anything since the mark can be undone.
+        if ((await TryAsk(v => WorkerApi.StatusAsync(v))).value == null || status.Undo.Seq <= mark) return false;
+        var words = status.Undo.UndoWords.Length > 0 ? status.Undo.UndoWords : "Done.";
+        App.Undo.Push(words, Undo(), owner is not LantarioWindow);
+        if (owner is LantarioWindow on) on.Toast(words, "Undo", App.Undo.UndoLast);
+        return true;
+    }
+
+    // Each step asks the worker and hands back its reverse, so Ctrl+Z and Ctrl+Y go back and forth.
+    LantarioStep Undo() => () => { Step(v => WorkerApi.UndoAsync(v)); return Redo(); };
+    LantarioStep Redo() => () => { Step(v => WorkerApi.RedoAsync(v)); return Undo(); };
+
+    async void Step(Func<LantarioClient, Task<Undone>> call)
+    {
+        if (await Ask(call) != null) HistoryStepped?.Invoke();
+    }
+
+    /// <summary>Runs a command by its palette name.</summary>
+    public void Command(string command) => Palette(command);
+
+    // The single keys act only outside text boxes, and only where the tabs are.
+    void Typed(object sender, TextCompositionEventArgs e)
+    {
+        if (Body != Tabs || Keyboard.FocusedElement is TextBoxBase or PasswordBox) { typedSoFar = ""; return; }
+        var typed = typedSoFar + e.Text;
+        typedSoFar = "";
+        if (keys.TryGetValue(typed, out var command)) { e.Handled = true; Palette(command); }
+        // "g" waits for the letter that says where to go.
+        else if (keys.Keys.Any(k => k.StartsWith(typed + " "))) { e.Handled = true; typedSoFar = typed + " "; }
+    }
+
+    void ShowShortcuts()
+    {
+        var grid = Ui.Form();
+        grid.Margin = new Thickness(Ui.S4);
+        Ui.Row(grid, "Ctrl+K", new TextBlock { Text = "Go To" });
+        foreach (var (title, key, _) in CommandPalette.Commands)
+            if (key.Length > 0) Ui.Row(grid, key, new TextBlock { Text = title, Margin = new Thickness(0, 4, 0, 4) });
+        new Window
+        {
+            Owner = this, Title = "Keyboard Shortcuts", Content = grid, SizeToContent = SizeToContent.WidthAndHeight,
+            ResizeMode = ResizeMode.NoResize, WindowStartupLocation = WindowStartupLocation.CenterOwner,
+        }.ShowDialog();
+    }
+
+    // One settings window at a time; it is kept so that each state reaches it.
+    void ShowSettings(string tab)
+    {
+        if (settings == null)
+        {
+            settings = new SettingsWindow(this);
+            settings.Closed += (_, _) => settings = null;
+            settings.Show();
+        }
+        else settings.Activate();
+        settings.Show(tab);
+    }
+
+    /// <summary>Adds an account: IMAP in its own window, the others in the browser.</summary>
+    public async void SignIn(string hint, string provider, string preset)
+    {
+        if (provider == "imap") { new ImapWindow(this, hint, preset) { Owner = this }.ShowDialog(); return; }
+        var started = await Ask(v => WorkerApi.SignInAsync(v, new SignInRequest { Hint = hint, Provider = provider }));
+        if (started != null) Open(started.Url);
+    }
+
+    public string? ChooseFolder(string title) => LantarioDialogs.ChooseFolder(this, title);
+
+    /// <summary>Opens a link, file or folder with what the system has for it.</summary>
+    public static void Open(string target) => LantarioOpen.Uri(target);
+
+    /// <summary>Archives or deletes mail from <paramref name="from"/> ("" for every list's mail)
+    /// older than the days given, once the person has seen how much. True when it was done.</summary>
+    public async Task<bool> CleanUp(Window owner, List<string> emails, string from, int olderThanDays, string action = "trash")
+    {
+        CleanUpRequest Request(bool dry) => new() { Emails = emails, From = from, OlderThan = olderThanDays, Do = action, DryRun = dry };
+        var found = await Ask(v => WorkerApi.CleanUpAsync(v, Request(true)));
+        if (found == null) return false;
+        var verb = action == "archive" ? "Archive" : "Delete";
+        if (found.Count == 0)
+        {
+            LantarioDialogs.Question(owner, "Nothing to " + verb.ToLowerInvariant(), "No messages match.", ["OK"]);
+            return false;
+        }
+        var what = found.Count == 1 ? "1 message" : $"{found.Count:N0} messages";
+        if (LantarioDialogs.Question(owner, $"{verb} {what}?", "Undo puts them back.", ["Cancel", verb], 1, action == "trash" ? 1 : -1) != 1)
+            return false;
+        var mark = UndoMark;
+        var done = await Ask(v => WorkerApi.CleanUpAsync(v, Request(false)));
+        // Part of it may have gone through even when it failed.
+        await OfferUndo(mark);
+        return done != null;
+    }
+
+    /// <summary>The installed add-ins.</summary>
+    public List<Addin> Addins { get; private set; } = [];
+
+    public async Task LoadAddins() => Addins = await Ask(v => WorkerApi.AddinsAsync(v)) ?? Addins;
+
+    /// <summary>Offers to take back a message sent with a delay, until <paramref name="deadline"/>
+    /// (milliseconds since 1970, as the program's times are).</summary>
+    public void ShowUndo(string email, string outbox, string subject, long deadline)
+    {
+        var seconds = (int)Math.Ceiling((deadline - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) / 1000.0);
+        if (seconds <= 0) return;
+        Toast("Sent: " + Format.Subject(subject), "Undo", async () =>
+        {
+            var draft = await Ask(v => WorkerApi.UnsendAsync(v, new UnsendRequest { Email = email, Outbox = outbox }));
+            if (draft != null) new Compose(this, email, Format.Recast<Answer>(draft)).Show();
+        }, seconds);
     }
 }
