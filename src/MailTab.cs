@@ -252,7 +252,8 @@ public partial class MainWindow
         var accounts = mailbox?.Accounts ?? SidebarAccounts();
         if (accounts == null) return;
         if (text.Length == 0) { if (browsing is { } b) OpenMailbox(b.Accounts, b.Box); return; }
-        var box = new Mailbox { Key = "search:" + text, Name = text, Kind = "search", Search = text };
+        // A search is of no mailbox, so it has no key.
+        var box = new Mailbox { Name = text, Kind = "search", Search = text };
         mailbox = (accounts, box);
         changesSeen = "";
         Mark();
@@ -362,25 +363,18 @@ public partial class MainWindow
         if (undoable) await OfferUndo(mark);
     }
 
-    // The chosen conversation in the reading pane: its newest message, with the count.
+    // The chosen conversation in the reading pane: its newest message, and how many there are.
+    // Only that message is shown, so the images offer is about its own sender.
     async void Read(MessageItem item)
     {
         read = item;
         var row = item.Row;
         var mine = ++reads;
         reading.Content = new PlaceholderRows(3);
-        Reading? m;
-        List<string> ask = [];
-        if (row.Count > 1)
-        {
-            var thread = await Ask(v => WorkerApi.ThreadAsync(v, new ThreadRequest { Email = row.Account, Thread = row.Thread }));
-            m = thread?.Messages.LastOrDefault();
-            if (thread != null) ask = thread.ImagesAsk;
-        }
-        else m = await Ask(v => WorkerApi.MessageAsync(v, new MessageRequest { Email = row.Account, Id = row.Id }));
+        var m = await Ask(v => WorkerApi.MessageAsync(v, new MessageRequest { Email = row.Account, Id = row.Messages.LastOrDefault() ?? row.Id }));
         if (mine != reads) return;
         if (m == null) { reading.Content = null; return; }
-        var view = new MessageView(this, row.Account, m, ask, row.Count);
+        var view = new MessageView(this, row.Account, m, [], row.Count);
         view.Actions.Content = Actions(item);
         reading.Content = view;
         if (row.Unread) Act([row], "read", "", false, 0);

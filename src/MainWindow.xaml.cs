@@ -168,9 +168,8 @@ public partial class MainWindow : Lantario.LantarioWindow
         if (!none) MailState();
         foreach (var a in status.Arrivals)
         {
-            var id = a.Account + "/" + a.Id;
-            if (!announced.Add(id)) continue;
-            App.Notify(id, a.From, a.Subject, null, () => { App.Activate(); OpenThread(a.Account, a.Thread, a.Subject); });
+            if (!announced.Add(a.Id)) continue;
+            App.Notify(a.Id, MessageView.NameOf(a.From), Format.Subject(a.Subject), [], () => { App.Activate(); OpenThread(a.Account, a.Thread, a.Subject); });
         }
     }
 
@@ -319,7 +318,7 @@ public partial class MainWindow : Lantario.LantarioWindow
             return false;
         }
         var what = found.Count == 1 ? "1 message" : $"{found.Count:N0} messages";
-        if (LantarioDialogs.Question(owner, $"{verb} {what}?", "Undo puts them back.", ["Cancel", verb], 1, action == "trash" ? 1 : -1) != 1)
+        if (LantarioDialogs.Question(owner, $"{verb} {what}?", "Undo puts them back.", ["Cancel", verb], destructive: action == "trash" ? 1 : -1) != 1)
             return false;
         var mark = UndoMark;
         var done = await Ask(v => WorkerApi.CleanUpAsync(v, Request(false)));
