@@ -216,6 +216,14 @@ public sealed class Mailto
 /// <summary>One message an action is on.</summary>
 public sealed class MessageRef
 {
+        [JsonPropertyName("email")]
+        public string Email { get; set; } = "";
+
+        [JsonPropertyName("id")]
+        public string Id { get; set; } = "";
+
+        [JsonPropertyName("thread")]
+        public string Thread { get; set; } = "";
 }
 
 /// <summary>A message kept under a name, to start others from.</summary>

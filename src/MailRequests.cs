@@ -73,6 +73,11 @@ public sealed class MailboxesRequest
 
 public sealed class MessageRequest
 {
+        [JsonPropertyName("email")]
+        public string Email { get; set; } = "";
+
+        [JsonPropertyName("id")]
+        public string Id { get; set; } = "";
 }
 
 public sealed class MessageFileAttachmentRequest
@@ -85,6 +90,21 @@ public sealed class MoreMailRequest
 
 public sealed class SearchRequest
 {
+        [JsonPropertyName("emails")]
+        [JsonConverter(typeof(LantarioNullAsEmpty<List<string>>))]
+        public List<string> Emails { get; set; } = new List<string>();
+
+        [JsonPropertyName("mailbox")]
+        public string Mailbox { get; set; } = "";
+
+        [JsonPropertyName("query")]
+        public string Query { get; set; } = "";
+
+        [JsonPropertyName("offset")]
+        public long Offset { get; set; }
+
+        [JsonPropertyName("limit")]
+        public long Limit { get; set; }
 }
 
 public sealed class SystemSearchRequest
@@ -101,6 +121,11 @@ public sealed class ThreadRequest
 
 public sealed class UnsendRequest
 {
+        [JsonPropertyName("email")]
+        public string Email { get; set; } = "";
+
+        [JsonPropertyName("outbox")]
+        public string Outbox { get; set; } = "";
 }
 
 public sealed class CreateFolderRequest

@@ -80,6 +80,8 @@ public sealed class RuleRun
 
 public sealed class CleanedUp
 {
+        [JsonPropertyName("count")]
+        public long Count { get; set; }
 }
 
 public sealed class Undone

@@ -38,6 +38,8 @@ public sealed class Folder
 
 public sealed class LabelCount
 {
+        [JsonPropertyName("mailbox")]
+        public Mailbox Mailbox { get; set; } = new Mailbox();
 }
 
 public sealed class SavedSearch
