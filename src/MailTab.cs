@@ -377,7 +377,6 @@ public partial class MainWindow
         var view = new MessageView(this, row.Account, m, [], row.Count);
         view.Actions.Content = Actions(item);
         reading.Content = view;
-        if (row.Unread) Act([row], "read", "", false, 0);
     }
 
     // The buttons above the subject act on the chosen row, as the keys do.

@@ -229,15 +229,13 @@ public partial class MainWindow : Lantario.LantarioWindow
     /// <summary>Raised when an undo or redo step has gone through.</summary>
     public event Action? HistoryStepped;
 
-    /// <summary>Offers to undo what the worker has done since <paramref name="mark"/>, on
-    /// <paramref name="owner"/>'s toast or the active window's. True when there was something.</summary>
+    /// <summary>Offers to undo what the worker has done since <paramref name="mark"/>. True when
+    /// there was something. Every caller passes null as the second argument.</summary>
     public async Task<bool> OfferUndo(long mark, Window? owner = null)
     {
         // The worker's own count says whether anything since the mark can be undone.
         if ((await TryAsk(v => WorkerApi.StatusAsync(v))).value == null || status.Undo.Seq <= mark) return false;
-        var words = status.Undo.UndoWords.Length > 0 ? status.Undo.UndoWords : "Done.";
-        App.Undo.Push(words, Undo(), owner is not LantarioWindow);
-        if (owner is LantarioWindow on) on.Toast(words, "Undo", App.Undo.UndoLast);
+        App.Undo.Push(status.Undo.UndoWords.Length > 0 ? status.Undo.UndoWords : "Done.", Undo());
         return true;
     }
 
