@@ -198,10 +198,13 @@ public sealed class SetAccountPeopleRequest
 }
 
 /// <summary>
-/// Read only as part of PeopleConfig; no member is used.
+/// Part of PeopleConfig, which the people settings send back whole; no member is read here, so
+/// every key is kept as it came, and the worker gets back what it sent.
 /// </summary>
 public sealed class AutoAdd
 {
+    [JsonExtensionData]
+    public Dictionary<string, System.Text.Json.JsonElement> Keys { get; set; } = new Dictionary<string, System.Text.Json.JsonElement>();
 }
 
 public sealed class AutoAddedPeopleRequest

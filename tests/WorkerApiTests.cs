@@ -29,6 +29,16 @@ public class WorkerApiTests
     }
 
     [Fact]
+    public void People_settings_sent_back_keep_what_the_worker_sent()
+    {
+        // The people settings go back whole (SetPeopleSettingsRequest), with parts the window never reads.
+        var state = WorkerApi.ReadState(JsonDocument.Parse("""{"people":{"minSent":2,"automatic":{"on":true,"every":7}}}""").RootElement);
+        var sent = JsonSerializer.SerializeToElement(new SetPeopleSettingsRequest { Settings = state.People }).GetProperty("settings");
+        Assert.Equal(2, sent.GetProperty("minSent").GetInt64());
+        Assert.Equal("""{"on":true,"every":7}""", sent.GetProperty("automatic").GetRawText());
+    }
+
+    [Fact]
     public async Task A_request_sends_its_list_under_its_JSON_name()
     {
         // A worker that answers the first request with that request itself.
