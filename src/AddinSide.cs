@@ -69,6 +69,30 @@ internal class AddinSide : DockPanel
     }
 
     /// <summary>
+    /// The button that opens an add-in: with one add-in it toggles that one, with several it opens
+    /// a menu of them with the open one checked.
+    /// </summary>
+    public static Button Chooser(MainWindow w, Func<string?> open, Action<Addin> toggle)
+    {
+        // This is declared before it is assigned so the lambda can use it as the menu's
+        // placement target.
+        var button = null as Button;
+        button = Ui.IconButton("\uEA86", "Open an add-in", () =>
+        {
+            if (w.Addins.Count == 1) { toggle(w.Addins[0]); return; }
+            var menu = new ContextMenu { PlacementTarget = button };
+            foreach (var addin in w.Addins)
+            {
+                var mi = new MenuItem { Header = addin.Name, IsChecked = open() == addin.Id };
+                mi.Click += (_, _) => toggle(addin);
+                menu.Items.Add(mi);
+            }
+            menu.IsOpen = true;
+        });
+        return button;
+    }
+
+    /// <summary>
     /// A transparent background rather than none, so the whole grip catches the mouse while showing
     /// nothing.
     /// </summary>

@@ -163,24 +163,7 @@ class Compose : Window
 		// The add-ins, in the pane that a message is read with, with what was written here as
 		// their account and their draft. Only where a web view is, which this pane is.
 		if (LantarioWeb.HasWebView && w.Addins.Count > 0)
-		{
-			// This is declared before it is assigned so the lambda can use it as the menu's
-			// placement target.
-			var addinsButton = null as Button;
-			addinsButton = Ui.IconButton("\uEA86", "Open an add-in", () =>
-			{
-				if (w.Addins.Count == 1) { ToggleAddin(w.Addins[0]); return; }
-				var menu = new ContextMenu { PlacementTarget = addinsButton };
-				foreach (var addin in w.Addins)
-				{
-					var mi = new MenuItem { Header = addin.Name, IsChecked = pane?.Addin.Id == addin.Id };
-					mi.Click += (_, _) => ToggleAddin(addin);
-					menu.Items.Add(mi);
-				}
-				menu.IsOpen = true;
-			});
-			toolbox.Children.Add(addinsButton);
-		}
+			toolbox.Children.Add(AddinSide.Chooser(w, () => pane?.Addin.Id, ToggleAddin));
 		buttons.Children.Add(closing);
 		ShowClosing();
 		later = Ui.IconButton("\uE823", "Send later, at a day and time that you choose", SendLater);

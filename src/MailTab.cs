@@ -38,6 +38,9 @@ public partial class MainWindow
     readonly ComboBox which = new() { Margin = new Thickness(8, 8, 8, 4), Visibility = Visibility.Collapsed };
     readonly ContentControl listState = new() { Focusable = false };
     readonly ContentControl reading = new() { Focusable = false };
+    // The reading pane, and at its right the add-in open beside it, kept from message to message.
+    readonly DockPanel readingSide = new();
+    AddinSide? addinSide;
     readonly DispatcherTimer searchWait = new() { Interval = TimeSpan.FromMilliseconds(300) };
     List<Row> rows = [];
     long total;
@@ -90,8 +93,9 @@ public partial class MainWindow
         Grid.SetColumn(splitter, 1);
         grid.Children.Add(splitter);
 
-        Grid.SetColumn(reading, 2);
-        grid.Children.Add(reading);
+        readingSide.Children.Add(reading);
+        Grid.SetColumn(readingSide, 2);
+        grid.Children.Add(readingSide);
 
         messages.ItemsSource = items;
         AutomationProperties.SetName(messages, "Messages");
@@ -105,10 +109,11 @@ public partial class MainWindow
         {
             if (messages.SelectedItems.Count == 1 && messages.SelectedItem is MessageItem item && item != read) Read(item);
         };
-        // Near the foot of the list the next page is asked for.
+        // Near the foot of the list the next page is asked for. The list scrolls by rows, so the
+        // extent and the offsets count rows: this is 20 rows from the foot.
         messages.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler((_, e) =>
         {
-            if (e.ExtentHeight > 0 && e.VerticalOffset + e.ViewportHeight >= e.ExtentHeight - 200) Load(false);
+            if (e.ExtentHeight > 0 && e.VerticalOffset + e.ViewportHeight >= e.ExtentHeight - 20) Load(false);
         }));
         HistoryStepped += () => Load(true);
         return grid;
@@ -137,15 +142,14 @@ public partial class MainWindow
         }
         // New mail, or mail changed elsewhere, in the accounts listed: the list and the
         // sidebar's counts are fetched again.
-        if (mailbox is not { } m) return;
-        var changes = string.Join(",", status.Accounts.Where(a => m.Accounts.Contains(a.Email)).Select(a => a.MailChanges));
-        if (changes == changesSeen) return;
-        var first = changesSeen.Length == 0;
-        changesSeen = changes;
-        if (first) return;
+        if (mailbox is not { } m || Changes(m.Accounts) == changesSeen) return;
         Load(true);
         if (SidebarAccounts() is { } shown) LoadSidebar(shown, false);
     }
+
+    // What the accounts say has changed in their mail, as one line to compare.
+    string Changes(List<string> accounts) =>
+        string.Join(",", status.Accounts.Where(a => accounts.Contains(a.Email)).Select(a => a.MailChanges));
 
     List<string>? SidebarAccounts()
     {
@@ -227,7 +231,6 @@ public partial class MainWindow
     {
         mailbox = (accounts, box);
         if (box.Kind != "search") { browsing = mailbox; if (search.Text.Length > 0) { search.Text = ""; searchWait.Stop(); } }
-        changesSeen = "";
         items.Clear();
         rows = [];
         Mark();
@@ -255,7 +258,6 @@ public partial class MainWindow
         // A search is of no mailbox, so it has no key.
         var box = new Mailbox { Name = text, Kind = "search", Search = text };
         mailbox = (accounts, box);
-        changesSeen = "";
         Mark();
         Load(true);
     }
@@ -268,6 +270,8 @@ public partial class MainWindow
         if (!reset && (loading || rows.Count >= total)) return;
         var ask = ++asked;
         loading = true;
+        // A reset shows the mail as the accounts have it now; later changes load it again.
+        if (reset) changesSeen = Changes(m.Accounts);
         if (items.Count == 0) listState.Content = new PlaceholderRows();
         var request = new SearchRequest
         {
@@ -352,7 +356,12 @@ public partial class MainWindow
                     if (items[i] is Aisle && (i == items.Count - 1 || items[i + 1] is Aisle)) items.RemoveAt(i);
             });
         }
-        else foreach (var i in shown) i.Mark(action);
+        else
+        {
+            foreach (var i in shown) i.Mark(action);
+            // The open message's buttons say what they would do now.
+            if (read != null && shown.Contains(read) && reading.Content is MessageView view) view.Actions.Content = Actions(read);
+        }
         var request = new ActRequest
         {
             Do = action, Label = label, Undoable = undoable,
@@ -371,12 +380,14 @@ public partial class MainWindow
         var row = item.Row;
         var mine = ++reads;
         reading.Content = new PlaceholderRows(3);
-        var m = await Ask(v => WorkerApi.MessageAsync(v, new MessageRequest { Email = row.Account, Id = row.Messages.LastOrDefault() ?? row.Id }));
+        var id = row.Messages.LastOrDefault() ?? row.Id;
+        var m = await Ask(v => WorkerApi.MessageAsync(v, new MessageRequest { Email = row.Account, Id = id }));
         if (mine != reads) return;
         if (m == null) { reading.Content = null; return; }
         var view = new MessageView(this, row.Account, m, [], row.Count);
         view.Actions.Content = Actions(item);
         reading.Content = view;
+        if (addinSide?.Body is AddinPane pane) _ = pane.Show(row.Account, id);
     }
 
     // The buttons above the subject act on the chosen row, as the keys do.
@@ -386,9 +397,29 @@ public partial class MainWindow
         if (item.CanArchive) bar.Children.Add(Ui.IconButton("\uE7B8", "Archive", () => Palette("archive")));
         if (item.CanTrash) bar.Children.Add(Ui.IconButton("\uE74D", "Delete", () => Palette("trash")));
         bar.Children.Add(Ui.IconButton("\uE730", "Report Spam", () => Palette("spam")));
-        bar.Children.Add(Ui.IconButton("\uE715", "Mark Unread", () => Palette("unread")));
+        bar.Children.Add(Ui.IconButton(item.ReadGlyph, item.ReadWords, () => Palette("toggleRead")));
         bar.Children.Add(Ui.IconButton(item.StarGlyph, item.StarWords, () => Palette("star")));
+        if (Lantario.LantarioWeb.HasWebView && Addins.Count > 0)
+            bar.Children.Add(AddinSide.Chooser(this, () => addinSide?.Addin.Id, addin => ToggleAddin(addin, item.Row)));
         return bar;
+    }
+
+    // An add-in beside the message being read. Choosing the open one again, or its Close,
+    // closes it; another one takes its place.
+    void ToggleAddin(Addin addin, Row row)
+    {
+        if (addinSide is { } open)
+        {
+            readingSide.Children.Remove(open);
+            addinSide = null;
+            if (open.Addin.Id == addin.Id) return;
+        }
+        addinSide = new AddinSide(addin, () => ToggleAddin(addin, row))
+        {
+            Body = new AddinPane(this, addin, row.Account, row.Messages.LastOrDefault() ?? row.Id),
+        };
+        DockPanel.SetDock(addinSide, Dock.Right);
+        readingSide.Children.Insert(0, addinSide);
     }
 
     /// <summary>Fetches the open message again and shows it anew.</summary>
@@ -401,7 +432,11 @@ public partial class MainWindow
     public void ShowPerson(string address)
     {
         Tabs.SelectedIndex = 0;
+        // A read still on its way does not replace the person, and the row let go opens its
+        // message again when it is clicked.
+        reads++;
         read = null;
+        messages.UnselectAll();
         reading.Content = new ScrollViewer { Content = new PersonPanel(this, address), VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
     }
 

@@ -123,8 +123,8 @@ public partial class MainWindow : Lantario.LantarioWindow
     SettingsWindow? settings;
     // Whether the welcome screen is up; null until the first state decides.
     bool? welcome;
-    // The arrivals already announced, so each one is announced once.
-    readonly HashSet<string> announced = [];
+    // What waits for the first state: things opened before it, which need the accounts.
+    event Action? firstState;
     // The keys as the palette names them: "c", "I" for Shift+I, "g i" for g then i.
     readonly Dictionary<string, string> keys = [];
     string typedSoFar = "";
@@ -166,11 +166,15 @@ public partial class MainWindow : Lantario.LantarioWindow
             else { Body = Tabs; _ = LoadAddins(); }
         }
         if (!none) MailState();
-        foreach (var a in status.Arrivals)
-        {
-            if (!announced.Add(a.Id)) continue;
-            App.Notify(a.Id, MessageView.NameOf(a.From), Format.Subject(a.Subject), [], () => { App.Activate(); OpenThread(a.Account, a.Thread, a.Subject); });
-        }
+        var then = firstState;
+        firstState = null;
+        then?.Invoke();
+    }
+
+    /// <summary>Runs <paramref name="then"/> once the worker's first state is here, at once after it.</summary>
+    internal void AfterFirstState(Action then)
+    {
+        if (welcome == null) firstState += then; else then();
     }
 
     async void ShowWelcome()
@@ -251,10 +255,10 @@ public partial class MainWindow : Lantario.LantarioWindow
     /// <summary>Runs a command by its palette name.</summary>
     public void Command(string command) => Palette(command);
 
-    // The single keys act only outside text boxes, and only where the tabs are.
+    // The single keys act only outside text boxes, and only while the mail tab is shown.
     void Typed(object sender, TextCompositionEventArgs e)
     {
-        if (Body != Tabs || Keyboard.FocusedElement is TextBoxBase or PasswordBox) { typedSoFar = ""; return; }
+        if (Body != Tabs || Tabs.SelectedIndex != 0 || Keyboard.FocusedElement is TextBoxBase or PasswordBox) { typedSoFar = ""; return; }
         var typed = typedSoFar + e.Text;
         typedSoFar = "";
         if (keys.TryGetValue(typed, out var command)) { e.Handled = true; Palette(command); }
