@@ -84,6 +84,8 @@ internal sealed class CalendarTab : DockPanel
 
         // Each showing asks again, so events changed elsewhere appear.
         IsVisibleChanged += (_, _) => { if (IsVisible) Load(); };
+        // An undo or redo may have changed the events shown.
+        w.HistoryStepped += Load;
     }
 
     /// <summary>The calendar an event is on, or null when the view does not list it.</summary>

@@ -14,7 +14,10 @@ internal sealed class ContactsTab : Grid
 {
     private readonly MainWindow w;
     private readonly ComboBox accounts = new() { Margin = new Thickness(3), Visibility = Visibility.Collapsed };
-    private readonly ListBox list = new() { BorderThickness = new Thickness(0) };
+    private readonly ListBox list = new() { BorderThickness = new Thickness(0), SelectionMode = SelectionMode.Extended };
+    // The progress of a copy started here, and the contacts waiting for a choice.
+    private readonly QuickCopyNote note;
+    private readonly ContentControl waiting = new();
     // The editor clears itself through its parent, which must therefore be a ContentControl; a
     // scroll viewer is one, and the form is long.
     private readonly ScrollViewer open = new() { VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
@@ -30,6 +33,7 @@ internal sealed class ContactsTab : Grid
     public ContactsTab(MainWindow w)
     {
         this.w = w;
+        note = new QuickCopyNote(w, "contacts");
         ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(280) });
         ColumnDefinitions.Add(new ColumnDefinition());
 
@@ -37,10 +41,20 @@ internal sealed class ContactsTab : Grid
         AutomationProperties.SetName(accounts, "Account");
         DockPanel.SetDock(accounts, Dock.Top);
         side.Children.Add(accounts);
-        var add = Ui.Button("New Contact", New, "\uE8FA");
-        add.HorizontalAlignment = HorizontalAlignment.Left;
-        DockPanel.SetDock(add, Dock.Top);
-        side.Children.Add(add);
+        // The menu is built when pressed, from the contacts chosen then; the button is declared
+        // first so the click can place the menu on it.
+        Button copy = null!;
+        copy = Ui.Button("Copy to", () => CopyMenu(copy), "");
+        ((TextBlock)copy.Content).Text = "Copy to ▾";
+        copy.ToolTip = "Copy or move the chosen contacts to another account";
+        var buttons = new StackPanel { Orientation = Orientation.Horizontal };
+        buttons.Children.Add(Ui.Button("New Contact", New, "\uE8FA"));
+        buttons.Children.Add(copy);
+        foreach (var top in new UIElement[] { buttons, note, waiting })
+        {
+            DockPanel.SetDock(top, Dock.Top);
+            side.Children.Add(top);
+        }
         AutomationProperties.SetName(list, "Contacts");
         Ui.Tight(list);
         side.Children.Add(list);
@@ -65,6 +79,8 @@ internal sealed class ContactsTab : Grid
         };
         // Each showing lists the contacts again, so changes made elsewhere appear.
         IsVisibleChanged += (_, _) => { if (IsVisible) Load(); };
+        // An undo or redo may have changed what is listed and what is open.
+        w.HistoryStepped += () => { Load(); if (shown != "") Show(shown); };
     }
 
     /// <summary>The account whose contacts are shown: the one chosen, or the only one ready.</summary>
@@ -83,6 +99,8 @@ internal sealed class ContactsTab : Grid
             filling = false;
             accounts.Visibility = ready.Count > 1 ? Visibility.Visible : Visibility.Collapsed;
         }
+        // The note and the waiting choices belong to the account shown, which may have changed.
+        State();
         var ask = ++listed;
         var email = Email;
         if (email == "")
@@ -95,8 +113,8 @@ internal sealed class ContactsTab : Grid
         if (ask != listed || got == null) return;
         rows = got;
         // Plain lines keep the list virtualized; a contact without a name goes by its first address.
-        list.ItemsSource = rows.Select(r => new[] { r.Name, r.Emails.Split(' ')[0], r.Phone }
-            .FirstOrDefault(s => s.Length > 0) ?? "(no name)").ToList();
+        list.ItemsSource = rows.Select((r, i) => new Listed(new[] { r.Name, r.Emails.Split(' ')[0], r.Phone }
+            .FirstOrDefault(s => s.Length > 0) ?? "(no name)", i)).ToList();
         list.SelectedIndex = rows.FindIndex(r => r.ResourceName == shown);
     }
 
@@ -105,8 +123,10 @@ internal sealed class ContactsTab : Grid
     {
         var ask = ++opened;
         shown = resourceName;
-        list.SelectedIndex = rows.FindIndex(r => r.ResourceName == resourceName);
-        if (list.SelectedIndex >= 0) list.ScrollIntoView(list.SelectedItem);
+        var at = rows.FindIndex(r => r.ResourceName == resourceName);
+        // A row opened from among several chosen leaves the others chosen.
+        if (at < 0 || !list.SelectedItems.Contains(list.Items[at])) list.SelectedIndex = at;
+        if (at >= 0) list.ScrollIntoView(list.Items[at]);
         var email = Email;
         var card = await w.Ask(v => WorkerApi.ContactAsync(v,
             new ContactRequest { Email = email, ResourceName = resourceName }));
@@ -118,6 +138,71 @@ internal sealed class ContactsTab : Grid
         var from = address.Length == 0 ? row?.Name ?? ""
             : row!.Name.Length > 0 ? row.Name + " <" + address + ">" : address;
         open.Content = new ContactEditor(w, this, card.Contact, card.Photo, from);
+    }
+
+    /// <summary>Redraws what follows the worker's state: the copy's progress and the choices waiting.</summary>
+    public void State()
+    {
+        note.From = Email;
+        note.Refresh();
+        var n = ContactChoosing.WaitingFor(w.Status, Email);
+        if (n == 0) { waiting.Content = null; return; }
+        var choose = ContactChoosing.Button(w, "");
+        choose.HorizontalAlignment = HorizontalAlignment.Left;
+        waiting.Content = new StackPanel { Children = { ContactChoosing.Line(ContactChoosing.AccountLine(n)), choose } };
+    }
+
+    /// <summary>The other accounts to copy or move the chosen contacts to, and the full window.</summary>
+    private void CopyMenu(Button copy)
+    {
+        var ids = list.SelectedItems.Cast<Listed>().Select(l => rows[l.At].ResourceName).ToList();
+        if (ids.Count == 0) return;
+        var menu = new ContextMenu { PlacementTarget = copy };
+        MenuItem Item(string header, System.Action click)
+        {
+            var item = new MenuItem { Header = header };
+            item.Click += (_, _) => click();
+            return item;
+        }
+        var to = Copying.Targets(w.Status, Email, false);
+        foreach (var a in to) menu.Items.Add(Item(a, () => Copy(a, ids, false)));
+        if (to.Count > 0)
+        {
+            var move = new MenuItem { Header = "Move to" };
+            foreach (var a in to) move.Items.Add(Item(a, () => Copy(a, ids, true)));
+            menu.Items.Add(new Separator());
+            menu.Items.Add(move);
+            menu.Items.Add(new Separator());
+        }
+        menu.Items.Add(Item("Copy, Move or Sync…", () => new ContactsCopyWindow(w, Email, ids).ShowDialog()));
+        menu.IsOpen = true;
+    }
+
+    private async void Copy(string to, List<string> ids, bool move)
+    {
+        var from = Email;
+        var what = ids.Count == 1 ? "this contact" : $"these {ids.Count:N0} contacts";
+        if (move && Lantario.LantarioDialogs.Question(w, $"Move {what} to {to}?",
+                Copying.Help(CopyHow.Move, "contacts", from, to), ["Cancel", "Move"], 1, 1) != 1) return;
+        // An account without stars drops them, unless they are kept in a group named Starred.
+        var (stars, starred) = await Copying.StarsLost(w, from, to, ids, move);
+        var keep = false;
+        if (stars > 0)
+        {
+            var answer = Lantario.LantarioDialogs.Question(w, "Keep stars?", starred + "\n\nKeeping them: where an " +
+                "account has no stars, starred contacts go into a group named Starred there. A contact in a " +
+                "group named Starred is starred in Gmail.", ["Cancel", (move ? "Move" : "Copy") + " Without Stars", "Keep Stars"], 2);
+            if (answer == 0) return;
+            keep = answer == 2;
+        }
+        var error = await Copying.Quick(w, Copying.Contacts(from, to, ids, move, keep));
+        if (error != null) w.Problem(error);
+    }
+
+    // A line of the list knows its row, so two contacts of the same name stay two choices.
+    private sealed record Listed(string Text, int At)
+    {
+        public override string ToString() => Text;
     }
 
     /// <summary>An empty editor: a contact without a resource name is created on save.</summary>

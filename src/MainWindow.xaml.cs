@@ -157,6 +157,7 @@ public partial class MainWindow : Lantario.LantarioWindow
         PdfSaveDriver.Update(this);
         settings?.Changed(status);
         calendar.Note.Refresh();
+        contacts.State();
         // Rebuilt only when having accounts changes, so what is on screen keeps its place.
         bool none = status.Accounts.Count == 0;
         if (none != welcome)
