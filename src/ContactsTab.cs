@@ -189,9 +189,8 @@ internal sealed class ContactsTab : Grid
         var keep = false;
         if (stars > 0)
         {
-            var answer = Lantario.LantarioDialogs.Question(w, "Keep stars?", starred + "\n\nKeeping them: where an " +
-                "account has no stars, starred contacts go into a group named Starred there. A contact in a " +
-                "group named Starred is starred in Gmail.", ["Cancel", (move ? "Move" : "Copy") + " Without Stars", "Keep Stars"], 2);
+            var answer = Lantario.LantarioDialogs.Question(w, "Keep stars?", starred + "\n\n" + KeepStars.Meaning,
+                ["Cancel", (move ? "Move" : "Copy") + " Without Stars", "Keep Stars"], 2);
             if (answer == 0) return;
             keep = answer == 2;
         }

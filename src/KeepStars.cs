@@ -16,6 +16,10 @@ sealed class KeepStars : ContentControl
     public bool Keep { get; private set; }
     public event Action Changed;
 
+    /// <summary>What keeping the stars does, wherever it is offered.</summary>
+    public const string Meaning = "Where an account has no stars, starred contacts go into a group named Starred " +
+        "there. A contact in a group named Starred is starred in Gmail.";
+
     public KeepStars()
     {
         Margin = new Thickness(0, 6, 0, 0);
@@ -47,8 +51,7 @@ sealed class KeepStars : ContentControl
             note.Children.Add(new TextBlock { Text = "Keep stars" });
             note.Children.Add(new TextBlock
             {
-                Text = "Where an account has no stars, starred contacts go into a group named Starred " +
-                       "there. A contact in a group named Starred is starred in Gmail.",
+                Text = Meaning,
                 Foreground = Ui.Secondary,
                 FontSize = Ui.CaptionSize,
                 TextWrapping = TextWrapping.Wrap,
