@@ -508,7 +508,15 @@ public class LantarioApp : WpfApplication
     public void SetTray(string icon = null, string tooltip = null, IList<(string text, Action action)> items = null)
     {
         if (tray == null) return;
-        if (icon != null && File.Exists(icon)) tray.Icon = new FormsIcon(icon);
+        if (icon != null && File.Exists(icon))
+        {
+            // It is the icon that SetTrayBusy draws on and goes back to, so the busy one is drawn
+            // again; the icon it replaces is let go, unless it is the system's shared one.
+            var before = trayIcon;
+            tray.Icon = trayIcon = new FormsIcon(icon);
+            busyIcon = null;
+            if (before != System.Drawing.SystemIcons.Application) before.Dispose();
+        }
         // the tray's text holds at most 127 characters
         if (tooltip != null) tray.Text = tooltip.Length > 127 ? tooltip[..126] + "…" : tooltip;
         if (items == null) return;
@@ -539,7 +547,7 @@ public class LantarioApp : WpfApplication
     public void SetTrayBusy(bool busy)
     {
         if (tray == null || trayIcon == null) return;
-        // Drawn once and reused: the white ring is 17 across at (15,15) and the accent dot inside
+        // Drawn once for each tray icon and reused: the white ring is 17 across at (15,15) and the accent dot inside
         // it 13 across at (17,17), both in the 32-pixel icon's bottom-right corner.
         if (busy && busyIcon == null)
             using (FormsBitmap Drawn = new(32, 32))
@@ -549,7 +557,9 @@ public class LantarioApp : WpfApplication
                     G.SmoothingMode = Drawing.SmoothingMode.AntiAlias;
                     G.DrawIcon(new FormsIcon(trayIcon, 32, 32), new FormsRectangle(0, 0, 32, 32));
                     G.FillEllipse(System.Drawing.Brushes.White, 15, 15, 17, 17);
-                    using System.Drawing.SolidBrush Accent = new(FormsColor.FromArgb(0, 120, 212));
+                    // The program's own accent, where it has one, else the system's default blue.
+                    Color dot = Options.Accent.Length > 0 ? Hex(Options.Accent) : Color.FromRgb(0, 120, 212);
+                    using System.Drawing.SolidBrush Accent = new(FormsColor.FromArgb(dot.R, dot.G, dot.B));
                     G.FillEllipse(Accent, 17, 17, 13, 13);
                 }
                 busyIcon = FormsIcon.FromHandle(Drawn.GetHicon());

@@ -158,10 +158,15 @@ namespace Lantario {
         private readonly TextBox text;
         private readonly string dataFolder;
         private string pageFile = "";
+        // Each view writes its large bodies into a folder of its own, so that two views never
+        // write one file.
+        private static int views;
+        private readonly string pageFolder;
 
         /// <summary><paramref name="app"/> names the app's own area under local data for the web content.</summary>
         public LantarioHtmlView(string app) {
             dataFolder = LantarioWeb.DataFolder(app);
+            pageFolder = Path.Combine(dataFolder, "page", (++views).ToString());
             // Whether there is a view or plain text is fixed when the control is built.
             if (LantarioWeb.HasWebView) {
                 web = new WebView2();
@@ -210,9 +215,11 @@ namespace Lantario {
                 };
             }
             string page = LantarioWeb.WithPolicy((Light ? LantarioWeb.LightStart : "") + html, Policy, Remote);
-            // The returned address lets the navigation handler let the file page through. It is ""
-            // when the body went as a string.
-            pageFile = LantarioWeb.Show(web.CoreWebView2, page, Path.Combine(dataFolder, "page"));
+            // pageFile is set to the file's address before Show navigates, as the PDF writer does,
+            // so that the navigation handler never sees an older one. The returned address then
+            // stands; it is "" when the body went as a string.
+            pageFile = new Uri(Path.Combine(pageFolder, "page.html")).AbsoluteUri;
+            pageFile = LantarioWeb.Show(web.CoreWebView2, page, pageFolder);
         }
 
         private void Clicked(string uri) {
@@ -318,6 +325,8 @@ namespace Lantario {
                 // Success also requires the file to exist afterwards.
                 return ok2 && File.Exists(full) ? "" : "The PDF was not written.";
             } catch (System.Exception e) {
+                // A view that never became ready is let go, so that the next write makes it anew.
+                if (web?.CoreWebView2 == null) { Dispose(); web = null; }
                 // A failure comes back as its message, never as a throw.
                 return e.Message;
             } finally {
