@@ -1,5 +1,6 @@
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Lantario;
 
 namespace Vellenor;
@@ -19,8 +20,9 @@ internal record AddinCompose(
     public static JsonArray Addresses(string list)
     {
         var a = new JsonArray();
-        // Empty entries between commas are dropped.
-        foreach (var whole in list.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+        // Empty entries between commas are dropped; a comma inside quotes, as in `"Doe, Jane" <x>`,
+        // is part of the name and splits nothing.
+        foreach (var whole in Regex.Split(list, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)").Select(e => e.Trim()).Where(e => e.Length > 0))
         {
             var name = whole;
             var mailbox = whole;

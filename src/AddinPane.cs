@@ -54,8 +54,10 @@ internal class AddinPane : DockPanel
         this.compose = compose;
         Addin = addin.Id;
         Children.Add(web);
-        // A message being written opens the add-in's compose page, if it has one
-        Start(compose != null && addin.ComposePane.Length > 0 ? addin.ComposePane : addin.Pane);
+        // A message being written opens the add-in's compose page, if it has one. A pane that
+        // cannot start says why in the problem bar, rather than staying blank without a word.
+        _ = Start(compose != null && addin.ComposePane.Length > 0 ? addin.ComposePane : addin.Pane).ContinueWith(
+            t => { if (t.Exception is { } e) w.Problem(e.GetBaseException().Message); }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     // Another message has been opened. Asking again for the message that is already on

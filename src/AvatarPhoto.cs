@@ -115,6 +115,9 @@ static class Avatars
         asking = false;
         // Sends whatever piled up while this request was out.
         if (wanted.Count > 0) Ask();
+        // The addresses of a round that failed wait for the next one, whatever address starts it,
+        // rather than staying grey for good; a later form of one that came meanwhile is kept.
+        if (got == null) foreach (var (key, from) in want) wanted.TryAdd(key, from);
     }
 
     public static Brush Brush(string hex)
@@ -175,6 +178,8 @@ internal class AvatarView : Grid
         Children.Add(photo);
         // Clicks pass through to whatever lies beneath.
         IsHitTestVisible = false;
+        Loaded += (_, _) => Changed(Info, Info);
+        Unloaded += (_, _) => { if (Info != null) Info.PropertyChanged -= Redraw; };
         Draw();
     }
 
@@ -196,9 +201,11 @@ internal class AvatarView : Grid
 
     void Changed(AvatarInfo? old, AvatarInfo? now)
     {
-        // Unhooked so that a view given a new correspondent is not redrawn by the old one.
+        // Unhooked so that a view given a new correspondent is not redrawn by the old one; hooked
+        // only while loaded, so that the shared info, which is never let go, does not keep every
+        // view that was ever made for it.
         if (old != null) old.PropertyChanged -= Redraw;
-        if (now != null) now.PropertyChanged += Redraw;
+        if (now != null && IsLoaded) now.PropertyChanged += Redraw;
         Draw();
     }
 

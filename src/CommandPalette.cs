@@ -144,7 +144,9 @@ class CommandPalette : Window
                     break;
             }
         };
-        list.MouseUp += (_, _) => Run(list.SelectedItem as ListBoxItem);
+        // The row under the pointer, not the selection: a click on a header or below the rows
+        // leaves the first row selected, and runs nothing.
+        list.MouseUp += (_, e) => Run(ItemsControl.ContainerFromElement(list, (DependencyObject)e.OriginalSource) as ListBoxItem);
         Ui.Tight(list, 8, 3);
         AutomationProperties.SetName(text, "Search commands, folders, people and messages");
         AutomationProperties.SetName(list, "Results");

@@ -49,6 +49,9 @@ class Compose : Window
 	AddinSide? pane;
 	Identity? signed;
 	bool saving;
+	// The autosave on its way, if any: a save or send that follows it waits for it, so as to go
+	// under the draft id that it may be the first to be given.
+	Task lastSave = Task.CompletedTask;
 
 	public Compose(MainWindow w, string email, Answer? draft)
 	{
@@ -223,13 +226,13 @@ class Compose : Window
 			Watch();
 		};
 		// The timer is one-shot: it stops before saving and starts again only on the next change.
-		autosave.Tick += (_, _) => { autosave.Stop(); _ = SaveNow(); };
+		autosave.Tick += (_, _) => { autosave.Stop(); if (!saving) lastSave = SaveNow(); };
 		Fit();
 		from.SelectionChanged += (_, _) => FromChosen();
 
 		// Closing drafts whatever has been written since the last save, so that closing the
 		// window to look something up can never lose it.
-		Closing += (_, _) =>
+		Closing += async (_, _) =>
 		{
 			autosave.Stop();
 			// A window that was sent, cancelled or deleted has sent set and drafts nothing; so
@@ -241,6 +244,8 @@ class Compose : Window
 				// The request is built now, while the fields still hold their text, and the save
 				// goes ahead without the window.
 				var snapshot = Format.Recast<SaveDraftRequest>(Request());
+				await lastSave;
+				snapshot.DraftId = draft.DraftId;
 				_ = w.Ask(v => WorkerApi.SaveDraftAsync(v, snapshot));
 			}
 		};
@@ -289,8 +294,9 @@ class Compose : Window
 				var request = new DeleteDraftRequest { Email = email, DraftId = draft.DraftId };
 				_ = w.Ask(v => WorkerApi.DeleteDraftAsync(v, request));
 				// With the id cleared, the draft counts as never kept, so the closing buttons go
-				// back to Cancel until the first save through the new account.
-				draft.DraftId = ""; ShowClosing();
+				// back to Cancel until the first save through the new account. The baseline goes
+				// too, so that the message is saved there even if nothing more is written.
+				draft.DraftId = ""; untouched = ""; ShowClosing();
 			}
 			// The reply was found through the old account's messages, which it cannot see.
 			draft.Thread = "";
@@ -353,9 +359,9 @@ class Compose : Window
 		// Offline, the saving waits until the next time that something is written.
 		var (saved, _) = await w.TryAsk(v => WorkerApi.SaveDraftAsync(v, request));
 		saving = false;
-		// A message that has already been sent, or was saved by a save that this one crossed:
-		// only a draft's own identity is of any interest here.
-		if (saved == null || sent || saved.DraftId.Length == 0 || saved.DraftId == draft.DraftId) return;
+		// A message that was saved by a save that this one crossed: only a draft's own identity
+		// is of any interest here. A send waits for this save, so its id is taken even then.
+		if (saved == null || saved.DraftId.Length == 0 || saved.DraftId == draft.DraftId) return;
 		// The first save of this message: it is a draft on the protocol's own terms now, so its
 		// way out is Close, saving on the way out, rather than Cancel.
 		var first = draft.DraftId.Length == 0;
@@ -470,6 +476,7 @@ class Compose : Window
 		sending = sent = true;
 		Ui.SetText(send, "Sending…");
 		Fit();
+		await lastSave;
 		var request = Request(sendAt);
 		var (response, failure) = await w.TryAsk(v => WorkerApi.SendRequestAsync(v, request));
 		if (response == null)

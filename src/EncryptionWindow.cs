@@ -230,10 +230,14 @@ class EncryptionWindow : Window {
                 Content = account.Email, IsChecked = account.Encrypted,
                 Margin = new Thickness(0, 2, 0, 2)
             };
-            // The request carries the box's state after the click; the box is not reset if the
-            // request fails.
-            box.Click += async (_, _) => await w.Ask(v => WorkerApi.SetEncryptedAsync(v,
-                new SetEncryptedRequest { Email = account.Email, On = box.IsChecked == true }));
+            // The request carries the box's state after the click; the box goes back if the
+            // request fails, so it shows the account as it is.
+            box.Click += async (_, _) =>
+            {
+                var on = box.IsChecked == true;
+                if (await w.Ask(v => WorkerApi.SetEncryptedAsync(v, new SetEncryptedRequest { Email = account.Email, On = on })) == null)
+                    box.IsChecked = !on;
+            };
             panel.Children.Add(box);
             // The sealing text appears only while there is something to report, right under its
             // account.

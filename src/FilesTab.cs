@@ -204,9 +204,9 @@ internal class FilesTab : Grid
         // tiles then widen to (800-42)/4 = 189.5, capped at 190.
         var n = Math.Max(1, (int)((width + Spacing) / (TileMin + Spacing)));
         tileWidth = Math.Min(TileMax, (width - Spacing * (n - 1)) / n);
-        // Appending is only possible while the column count is unchanged and the rows hold no more
-        // files than the list; otherwise every row is rebuilt.
-        if (!reset && n == columns && rows.Count > 0
+        // Appending is only possible while the column count and the tile width are unchanged and
+        // the rows hold no more files than the list; otherwise every row is rebuilt.
+        if (!reset && n == columns && rows.Count > 0 && rows[0].Width == tileWidth
             && rows.Sum(r => r.Files.Count) <= files.Count)
         {
             var start = rows.Sum(r => r.Files.Count);

@@ -20,7 +20,10 @@ internal class FormattedEditor : WebView2
     public FormattedEditor(MainWindow w, string html)
     {
         Html = html;
-        _ = Prepare(w);
+        // A web view that cannot be made, or a page that cannot be had, is said in the problem
+        // bar, rather than leaving the editor blank without a word.
+        _ = Prepare(w).ContinueWith(t => { if (t.Exception is { } e) w.Problem(e.GetBaseException().Message); },
+            TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     async Task Prepare(MainWindow w)

@@ -284,8 +284,9 @@ class MessageView : System.Windows.Controls.DockPanel
             when.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
         };
         // Who a message is from is on its own line and is the largest thing on it. The address
-        // runs beneath so that it can be copied.
-        StackPanel nameRow = new() { Orientation = System.Windows.Controls.Orientation.Horizontal };
+        // runs beneath so that it can be copied. A dock panel rather than a stack, so that the name
+        // is measured against the column and trimmed there, with the check still beside it.
+        DockPanel nameRow = new() { HorizontalAlignment = System.Windows.HorizontalAlignment.Left };
         TextBlock fromLine = new()
         {
             Text = NameOf(m.From),
@@ -315,7 +316,8 @@ class MessageView : System.Windows.Controls.DockPanel
             // Empty parts are dropped, so there is no stray space when only one of them is set.
             icon.ToolTip = string.Join(" ", new[] { check.Words, check.Warning }.Where(x => x.Length > 0));
             AutomationProperties.SetName(icon, icon.ToolTip as string);
-            nameRow.Children.Add(icon);
+            DockPanel.SetDock(icon, Dock.Right);
+            nameRow.Children.Insert(0, icon);
         }
         head1.Children.Add(nameRow);
         name.Children.Add(head1);

@@ -58,7 +58,7 @@ class PdfSaveWindow : Window
     private readonly TextBlock startError = new() { Foreground = Ui.Critical, TextWrapping = TextWrapping.Wrap, VerticalAlignment = VerticalAlignment.Center, MaxWidth = 340 };
     private readonly System.Windows.Controls.Button start;
     private readonly DispatcherTimer replan = new() { Interval = TimeSpan.FromMilliseconds(300) };
-    private int asked;
+    private int asked, foldersAsked;
     private string changingFrom = "";
 
     public static string TitleFor(string kind) => kind switch
@@ -426,8 +426,10 @@ class PdfSaveWindow : Window
     /// </summary>
     private async Task LoadFolders()
     {
+        // Only the latest load may show its folders: an earlier one is for accounts since changed.
+        int mine = ++foldersAsked;
         Sidebar? one = await w.Ask(v => WorkerApi.MailboxesAsync(v, new() { Emails = ChosenAccounts }));
-        if (one is null) return;
+        if (one is null || mine != foldersAsked) return;
         List<FolderChoice> every = [];
         void Custom(IEnumerable<Folder> fs)
         {
@@ -629,8 +631,10 @@ class PdfSaveWindow : Window
     {
         if (showing) return;
         // The start button stays off until a count for the current choices arrives, so a save
-        // never starts from a count that no longer matches what is shown.
+        // never starts from a count that no longer matches what is shown; a count still on its
+        // way is for the old choices, and its number no longer matches.
         start.IsEnabled = false;
+        ++asked;
         // Stopping before starting restarts the 300 ms wait, so a burst of typing or clicks yields
         // one count, 300 ms after the last change.
         replan.Stop(); replan.Start();

@@ -103,7 +103,7 @@ internal static class RowMotion
     {
       To = 0,
       Duration = Motion.Of(180),
-      EasingFunction = new BackEase { Amplitude = 0.3, EasingMode = EasingMode.EaseIn }
+      EasingFunction = new BackEase { Amplitude = 0.3, EasingMode = EasingMode.EaseOut }
     });
   }
 }

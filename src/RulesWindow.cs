@@ -62,6 +62,8 @@ internal class RulesWindow : Window
         // The rows are cleared before the await below, so a slow answer shows an empty list rather
         // than stale rows.
         list.Children.Clear();
+        // The list is let go by the scroll viewer of the last showing, which still holds it.
+        if (list.Parent is ScrollViewer old) old.Content = null;
         page.Children.Add(new ScrollViewer
         {
             Content = list,
@@ -85,11 +87,11 @@ internal class RulesWindow : Window
             on.Click += async (_, _) =>
             {
                 // The toggle saves a copy of the whole rule with only Off changed, so the other
-                // fields are sent back as they were loaded. The row is not rebuilt, so the local
-                // rule still holds the old Off value.
+                // fields are sent back as they were loaded. The row is not rebuilt, so once saved
+                // the local rule takes the new Off value, which Edit then starts from.
                 var changed = Format.Recast<SaveRuleRequest>(rule);
                 changed.Off = !(on.IsChecked ?? false);
-                await w.Ask(v => WorkerApi.SaveRuleAsync(v, changed));
+                if (await w.Ask(v => WorkerApi.SaveRuleAsync(v, changed)) != null) rule.Off = changed.Off;
             };
             DockPanel.SetDock(on, Dock.Left);
             row.Children.Add(on);

@@ -76,7 +76,8 @@ sealed class Snapshots : Expander
                 VerticalAlignment = VerticalAlignment.Center,
                 Child = new TextBlock
                 {
-                    Text = snap.Source == "backup" ? "backup" : "in the folder",
+                    // No source is the backup, as Export takes it.
+                    Text = snap.Source is "" or "backup" ? "backup" : "in the folder",
                     FontSize = Ui.Font(11), Foreground = Ui.Secondary,
                 },
             });

@@ -79,4 +79,13 @@ public class AddinComposeTests
             """[{"displayName":"Team","emailAddress":"team@x.org"},{"displayName":"bob@y.org","emailAddress":"bob@y.org"},{"displayName":"solo@z.org","emailAddress":"solo@z.org"}]""",
             a.ToJsonString());
     }
+
+    [Fact]
+    public void A_comma_inside_a_quoted_name_does_not_split_the_entry()
+    {
+        var a = AddinCompose.Addresses("\"Doe, Jane\" <jane@x.org>, bob@y.org");
+        Assert.Equal(
+            """[{"displayName":"Doe, Jane","emailAddress":"jane@x.org"},{"displayName":"bob@y.org","emailAddress":"bob@y.org"}]""",
+            a.ToJsonString());
+    }
 }
