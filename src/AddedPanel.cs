@@ -49,15 +49,15 @@ internal class AddedPanel : DockPanel
                 // The mark is taken before removal so undo restores exactly this contact.
                 var mark = w.UndoMark;
                 var (_, gone) = await w.TryAsk(v => WorkerApi.RemoveAutoAddedAsync(v, new() { Email = p.Account, ResourceName = p.ResourceName }));
+                // The undo offer and the reload happen even when removal failed. The error is
+                // shown after the reload, which would otherwise clear it.
+                _ = await w.OfferUndo(mark, null);
+                await Load();
                 if (gone != null)
                 {
                     problem.Text = gone;
                     problem.Visibility = Visibility.Visible;
                 }
-                // The undo offer and the reload happen even when removal failed. The reload then
-                // clears the shown error if listing succeeds.
-                _ = await w.OfferUndo(mark, null);
-                await Load();
             });
             DockPanel.SetDock(remove, Dock.Right);
             _ = row.Children.Add(remove);

@@ -249,8 +249,9 @@ class EventDetail : Popup
         page.Note.From = e.Account;
         // A series is copied or moved as a whole by its series id; a single event by its own id.
         string? error = await Copying.Quick(w, Copying.Events(e.Account, to, [e.Calendar], [e.Series == "" ? e.Id : e.Series], move));
-        // On failure the popup stays and shows the error under the detail; on success it closes.
-        if (error != null) problem.Text = error; else IsOpen = false;
+        // On failure an open popup stays and shows the error under the detail, and one that the
+        // move's question closed leaves it to the main window, as a delete does; on success it closes.
+        if (error == null) IsOpen = false; else if (IsOpen) problem.Text = error; else w.Problem(error);
     }
 
     static UIElement Iconed(string glyph, UIElement line)
@@ -322,7 +323,8 @@ class EventDetail : Popup
     async void Send(string response, string id)
     {
         (Status? status, string? error) = await w.TryAsk(v => WorkerApi.RespondAsync(v, new RespondRequest { Email = e.Account, Calendar = e.Calendar, Id = id, Response = response }));
-        if (error != null) problem.Text = error; else { IsOpen = false; page.Load(); }
+        // A series' question has closed the popup, so its error goes to the main window instead.
+        if (error == null) { IsOpen = false; page.Load(); } else if (IsOpen) problem.Text = error; else w.Problem(error);
     }
 
     void Delete()

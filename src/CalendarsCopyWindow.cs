@@ -123,10 +123,13 @@ internal class CalendarsCopyWindow : CopyKindWindow
             var to = accounts.To;
             // The calendars into which events go are only asked of a real
             // account.
-            theirs = to.Length == 0
+            List<CalendarInfo> found = to.Length == 0
                 ? []
                 : (await w.Ask(v => WorkerApi.CalendarsAsync(v, new CalendarsRequest { Email = to }), null)
                     ?? []).Where(c => c.Writable).ToList();
+            // The calendars of a target since left are dropped; the newer lookup brings its own.
+            if (to != accounts.To) return;
+            theirs = found;
             // Into keeps each calendar's earlier pick by Id, so a pick survives the rebuild when
             // the new list still offers it.
             Into();

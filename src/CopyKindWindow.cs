@@ -101,6 +101,8 @@ internal abstract class CopyKindWindow : Window
         if (accounts == null || accounts.From.Length == 0) return;
         var from = accounts.From;
         var (choices, error) = await w.TryAsk(v => WorkerApi.MigrationChoicesAsync(v, new MigrationChoicesRequest { Email = from }));
+        // The answer for a source since left is dropped; the newer one shows.
+        if (from != accounts.From) return;
         // On an error the previous choices stay in place and only the message changes.
         if (error != null) { problem.Text = error; return; }
         this.choices = choices;
@@ -113,8 +115,9 @@ internal abstract class CopyKindWindow : Window
     {
         Buttons();
         // Nothing is previewed without two different accounts, or once a copy is on the page; the
-        // count is cleared instead so a stale number is not left beside the buttons.
-        if (accounts == null || accounts.From.Length == 0 || accounts.To.Length == 0 || accounts.From == accounts.To || shown.Length > 0) { count.Text = ""; return; }
+        // count is cleared instead so a stale number is not left beside the buttons, and a count
+        // still on its way is outdated by the same counter as below.
+        if (accounts == null || accounts.From.Length == 0 || accounts.To.Length == 0 || accounts.From == accounts.To || shown.Length > 0) { count.Text = ""; ++asked; return; }
         var n = ++asked;
         var request = Format.Recast<MigrationPreviewRequest>(Request());
         var (p, _) = await w.TryAsk(v => WorkerApi.MigrationPreviewAsync(v, request));

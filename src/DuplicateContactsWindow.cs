@@ -402,9 +402,9 @@ internal class DuplicateContactsWindow : Window
         await w.OfferUndo(mark);
         await Load();
 
-        // Set after Load, so that a merge error replaces any message the load put there, and a
-        // merge that succeeded clears it.
-        Problem(error);
+        // Set after Load, so that a merge error replaces any message the load put there; a merge
+        // that succeeded leaves the load's own.
+        if (error is not null) Problem(error);
 
         merging = false;
         Buttons();

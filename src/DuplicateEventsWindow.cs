@@ -233,8 +233,8 @@ class DuplicateEventsWindow : Window
         // then drop out and their ticks with them.
         await Load();
         // The error is shown after Load, because Load sets the problem line from its own answer
-        // and would otherwise hide the merge error.
-        Problem(error);
+        // and would otherwise hide the merge error; a merge without one leaves Load's in place.
+        if (error != null) Problem(error);
         merging = false;
         Buttons();
     }

@@ -310,7 +310,9 @@ internal class EventEditor : Window
         string begins, stops;
         if (all)
         {
-            // All-day events send bare dates with no time or offset.
+            // All-day events send bare dates with no time or offset; the end may be the start's own
+            // day, never one before it.
+            if (endDay < startDay) { problem.Text = "The event ends before it starts."; return; }
             begins = startDay.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
             stops = endDay.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
@@ -355,9 +357,10 @@ internal class EventEditor : Window
             req.SetGuests = true;
         }
         long minutes = reminders[Math.Max(0, reminder.SelectedIndex)];
-        // The reminder is sent only when it differs from the one the dialog opened with or from
-        // the chosen calendar's default, leaving it inherited otherwise.
-        if (minutes != reminderWas)
+        // The reminder is sent when the user picked one, or when it differs from the one the
+        // dialog opened with or from the chosen calendar's default, leaving it inherited otherwise.
+        // A pick equal to one calendar's default stays the pick when another calendar is chosen.
+        if (minutes != reminderWas || reminderTouched)
         {
             req.Reminder = minutes;
             req.SetReminder = true;

@@ -122,6 +122,8 @@ internal class FoundPeoplePanel : DockPanel
 		var destination = new DockPanel { Margin = new(0, 8, 0, 0) };
 		foreach (var address in d.ContactAccounts) account.Items.Add(new ComboBoxItem { Content = address, Tag = address });
 		account.SelectedIndex = d.StartingIndex(c.Account);
+		// Add waits for an account, so choosing one may switch it on.
+		account.SelectionChanged += (_, _) => Buttons();
 		DockPanel.SetDock(into, Dock.Left);
 		destination.Children.Add(into);
 		DockPanel.SetDock(account, Dock.Left);

@@ -94,7 +94,7 @@ internal class LinkedInPanel : DockPanel
     private static string Key(LinkedInMatch m) => m.Connection.Url.Length > 0 ? m.Connection.Url : m.Connection.First + m.Connection.Last;
 
     /// <summary>
-    /// Picking a new file clears the old result and the last import message before matching again.
+    /// Picking a new file clears the old result, the last import message and problem before matching again.
     /// The match is started without waiting for it.
     /// </summary>
     private void Choose()
@@ -104,19 +104,22 @@ internal class LinkedInPanel : DockPanel
         path = dialog.FileName;
         file.Text = System.IO.Path.GetFileName(path);
         matched = null;
-        said.Visibility = Visibility.Collapsed;
+        said.Visibility = problem.Visibility = Visibility.Collapsed;
         _ = Match();
     }
 
     /// <summary>
     /// Asks the worker to match the export against the chosen mail addresses. On failure the result
-    /// is null, the error shows, and the list empties.
+    /// is null, the error shows, and the list empties. A success leaves the problem line alone, so
+    /// the problems of an import stay in sight after the match that follows it.
     /// </summary>
     private async Task Match()
     {
-        var (test, what) = await w.TryAsk(v => WorkerApi.MatchLinkedInAsync(v, new() { Emails = d.Emails, Path = path }));
-        problem.Text = what ?? "";
-        problem.Visibility = what == null ? Visibility.Collapsed : Visibility.Visible;
+        var asked = path;
+        var (test, what) = await w.TryAsk(v => WorkerApi.MatchLinkedInAsync(v, new() { Emails = d.Emails, Path = asked }));
+        // The match of a file since replaced by another is dropped.
+        if (asked != path) return;
+        if (what != null) { problem.Text = what; problem.Visibility = Visibility.Visible; }
         matched = test;
         // Ticks are rebuilt from scratch, so ticks from an earlier file or run never carry over.
         // After an import this unticks whatever is now marked imported.

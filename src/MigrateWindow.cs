@@ -33,6 +33,8 @@ class MigrateWindow : Window
     MigrationChoices? choices;
     bool over;
     string shown = "";
+    // Each preview takes a new number, so only the answer to the latest one is shown.
+    int previews;
 
     public MigrateWindow(MainWindow w, string startFrom = "")
     {
@@ -323,6 +325,7 @@ class MigrateWindow : Window
     /// <summary>How much is there to copy, so the owner knows to wait.</summary>
     async void Preview()
     {
+        var mine = ++previews;
         // Preview can run from To changing before Load has built the sections, and kinds would not
         // have their keys yet.
         if (choices is null || !kinds.ContainsKey("folders"))
@@ -342,9 +345,9 @@ class MigrateWindow : Window
         // Recast carries the selection over into a preview request, so preview and start are built
         // by the same rules.
         var sel = Format.Recast<MigrationPreviewRequest>(Selection());
-        // Each change asks for a new preview, and answers may come back out of order, so a slower,
-        // older answer can overwrite a newer summary.
-        if (await w.Ask(v => WorkerApi.MigrationPreviewAsync(v, sel)) is not { } preview)
+        // Each change asks for a new preview, and answers may come back out of order; a slower,
+        // older answer finds its number behind and is dropped.
+        if (await w.Ask(v => WorkerApi.MigrationPreviewAsync(v, sel)) is not { } preview || mine != previews)
         {
             return;
         }

@@ -287,7 +287,7 @@ internal class PeopleSettingsPanel : ScrollViewer
 	}
 
 	/// <summary>A number box with its text, taking a whole number from the least up to 50 and
-	/// showing the first value again otherwise.</summary>
+	/// showing the last accepted value again otherwise.</summary>
 	private static DockPanel Number(string text, int value, int least, Action<int> changed)
 	{
 		DockPanel row = new() { Margin = new Thickness(0, 4, 0, 0) };
@@ -295,9 +295,10 @@ internal class PeopleSettingsPanel : ScrollViewer
 		box.LostFocus += (_, _) =>
 		{
 			// Anything not a whole number from the least up to 50 is refused; the box shows the
-			// value it was built with, not the last accepted one, because value is never updated.
+			// last accepted value again, which is the one the rule holds.
 			if (int.TryParse(box.Text, out int n) && n >= least && n <= 50)
 			{
+				value = n;
 				changed(n);
 				return;
 			}

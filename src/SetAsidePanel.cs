@@ -58,10 +58,10 @@ internal class SetAsidePanel : DockPanel
                 {
                     Emails = d.Emails, Addresses = p.Addresses, Undo = true
                 }));
-                if (e != null) { problem.Text = e; problem.Visibility = Visibility.Visible; }
                 // Reloading even after a failed Bring Back keeps the list matching the worker's
-                // state. The reload clears the error shown just above whenever it succeeds.
+                // state. The error is shown after the reload, which would otherwise clear it.
                 await Load();
+                if (e != null) { problem.Text = e; problem.Visibility = Visibility.Visible; }
             }, "");
             DockPanel.SetDock(back, Dock.Right);
             row.Children.Add(back);

@@ -251,13 +251,13 @@ internal sealed class UpdatesPanel : DockPanel
                 $"{result.Changed:N0} contacts were changed. Undo puts them back.";
             said.Visibility = Visibility.Visible;
         }
-        this.problem.Text = problem ?? "";
-        this.problem.Visibility = problem == null ? Visibility.Collapsed : Visibility.Visible;
         // Cleared before the undo offer and the reload, so the redraw in Load enables the ticks
         // and buttons again even when the worker reported a problem.
         working = false;
         await w.OfferUndo(mark);
         await Load();
+        // After the reload, which sets the problem line from its own answer and would hide this.
+        if (problem != null) { this.problem.Text = problem; this.problem.Visibility = Visibility.Visible; }
     }
 
     async Task Merge(ContactUpdate u)
@@ -279,11 +279,11 @@ internal sealed class UpdatesPanel : DockPanel
             said.Text = $"{u.SamePerson.Count} contacts of {u.Name} were merged into one. Undo puts them back.";
             said.Visibility = Visibility.Visible;
         }
-        this.problem.Text = problem ?? "";
-        this.problem.Visibility = problem == null ? Visibility.Collapsed : Visibility.Visible;
         working = false;
         await w.OfferUndo(mark);
         await Load();
+        // After the reload, which sets the problem line from its own answer and would hide this.
+        if (problem != null) { this.problem.Text = problem; this.problem.Visibility = Visibility.Visible; }
     }
 
     // The choice for the offer's own contact and for every other contact it is offered to.
