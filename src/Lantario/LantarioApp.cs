@@ -547,8 +547,8 @@ public class LantarioApp : WpfApplication
     public void SetTrayBusy(bool busy)
     {
         if (tray == null || trayIcon == null) return;
-        // Drawn once for each tray icon and reused: the white ring is 17 across at (15,15) and the accent dot inside
-        // it 13 across at (17,17), both in the 32-pixel icon's bottom-right corner.
+        // Drawn once for each tray icon and reused: the white ring is 17 across at (15,15) and the
+        // accent dot inside it 13 across at (17,17), both in the 32-pixel icon's bottom-right corner.
         if (busy && busyIcon == null)
             using (FormsBitmap Drawn = new(32, 32))
             {
