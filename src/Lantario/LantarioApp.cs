@@ -90,7 +90,7 @@ public class LantarioApp : WpfApplication
     {
         ThemeMode = ThemeMode.System;
 
-        List<string> ColorMenuBar = [.. e.Args];
+        List<string> Args = [.. e.Args];
 
         // The mutex is held for the process's lifetime and released in OnExit. "Local\" scopes it
         // to the session, so another signed-in user gets their own copy.
@@ -99,7 +99,7 @@ public class LantarioApp : WpfApplication
         {
             // Forward runs before Listen, so this copy never opens a pipe server that would
             // compete with the first copy's.
-            Forward(ColorMenuBar);
+            Forward(Args);
             Shutdown();
             return;
         }
@@ -135,12 +135,12 @@ public class LantarioApp : WpfApplication
         // "--background" is written by SetOpensAtLogin, so a login start of a tray program stays
         // silent; a program without a tray always opens a window, or it would have nothing on
         // screen.
-        if (!(ColorMenuBar.Contains("--background") && KeepsRunning))
+        if (!(Args.Contains("--background") && KeepsRunning))
             Activate();
 
         // Existing files become absolute paths here, because the names are given relative to this
         // process's working directory.
-        List<string> Things = [.. ColorMenuBar.Where(a => !a.StartsWith("--")).Select(a => File.Exists(a) ? Path.GetFullPath(a) : a)];
+        List<string> Things = [.. Args.Where(a => !a.StartsWith("--")).Select(a => File.Exists(a) ? Path.GetFullPath(a) : a)];
         if (Things.Count > 0)
             Dispatcher.InvokeAsync(() => Opened?.Invoke(Things));
         base.OnStartup(e);
