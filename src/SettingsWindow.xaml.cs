@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using Lantario;
-using Forms = System.Windows.Forms;
 
 namespace Vellenor;
 
