@@ -50,7 +50,7 @@ class ProgramsWindow : Window
         {
             // The box's new state is what is asked for; the redraw that follows shows the worker's
             // state.
-            var s = await w.Ask(v => WorkerApi.SetAPIAsync(v, new SetAPIRequest { On = on.IsChecked == true }));
+            await w.Ask(v => WorkerApi.SetAPIAsync(v, new SetAPIRequest { On = on.IsChecked == true }));
             Draw();
         };
         body.Children.Add(on);

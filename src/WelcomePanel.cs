@@ -313,10 +313,9 @@ internal class DownloadProgress : Border
     {
         // Under 90 minutes shows minutes, under 2880 (two days) shows hours, otherwise days; e.g.
         // 150 minutes rounds to "About 2 hours left", 3000 to "About 2 days left".
-        string left = minutes < 1 ? "Less than a minute left."
+        return minutes < 1 ? "Less than a minute left."
             : minutes < 90 ? $"About {Math.Round(minutes):N0} minutes left."
             : minutes < 2880 ? $"About {Math.Round(minutes / 60):N0} hours left."
             : $"About {Math.Round(minutes / 1440):N0} days left.";
-        return left;
     }
 }

@@ -483,10 +483,9 @@ public class LantarioApp : WpfApplication
             if (Options.MenuBar)
             {
                 // a second click puts the small window away
-                var A = SmallView;
                 // A click on the icon takes focus from the small window, so it may already be
                 // hiding when this runs.
-                if (A is { IsVisible: true }) SmallView.Hide();
+                if (SmallView is { IsVisible: true }) SmallView.Hide();
                 else ShowSmallWindow();
             }
             else

@@ -178,10 +178,9 @@ public class LantarioWindow : Window
             if (IsActive) toastTimer.Start(); else toastWaiting = true;
         }
         // Keyed to the text, so a later toast is never dismissed by an earlier one's handle.
-        var mine = text;
         // Two toasts with identical text share a key, so an older handle can hide a newer toast
         // that says the same thing.
-        return () => { if (toastText.Text == mine) HideToast(); };
+        return () => { if (toastText.Text == text) HideToast(); };
     }
 
     void HideToast() { toastTimer.Stop(); toastWaiting = false; toastBar.Visibility = Visibility.Collapsed; toastPopup.IsOpen = false; toastAction = null; }
@@ -285,8 +284,7 @@ public static partial class LantarioDialogs
         var stack = new StackPanel { Margin = new(24) };
         stack.Children.Add(new TextBlock { Text = heading, FontSize = 18, FontWeight = FontWeights.SemiBold, TextWrapping = TextWrapping.Wrap, Margin = new(0, 0, 0, 8) });
         // One width always; only the height follows the content.
-        var window = new Window { Owner = owner, Title = heading, Content = stack, Width = 440, SizeToContent = SizeToContent.Height, ResizeMode = ResizeMode.NoResize, ShowInTaskbar = false, WindowStartupLocation = owner is null ? WindowStartupLocation.CenterScreen : WindowStartupLocation.CenterOwner };
-        return window;
+        return new Window { Owner = owner, Title = heading, Content = stack, Width = 440, SizeToContent = SizeToContent.Height, ResizeMode = ResizeMode.NoResize, ShowInTaskbar = false, WindowStartupLocation = owner is null ? WindowStartupLocation.CenterScreen : WindowStartupLocation.CenterOwner };
     }
 
     /// <summary>The answers in one right-aligned row.</summary>
