@@ -36,12 +36,12 @@ namespace Lantario {
             get {
                 // This is checked once per process, so a runtime installed later is not seen until
                 // restart.
-                has ??= RuntimeOrNil();
+                has ??= RuntimeInstalled();
                 return has.Value;
             }
         }
 
-        static bool RuntimeOrNil() {
+        static bool RuntimeInstalled() {
             try {
                 // A missing runtime can throw rather than return empty, and either case counts as
                 // no view.
@@ -321,9 +321,9 @@ namespace Lantario {
                 settings.MarginLeft = settings.MarginRight = settings.MarginTop = settings.MarginBottom = Margin / 25.4;
                 settings.ShouldPrintBackgrounds = true;
                 settings.ShouldPrintHeaderAndFooter = false;
-                bool ok2 = await web.CoreWebView2.PrintToPdfAsync(full, settings);
+                bool printed = await web.CoreWebView2.PrintToPdfAsync(full, settings);
                 // Success also requires the file to exist afterwards.
-                return ok2 && File.Exists(full) ? "" : "The PDF was not written.";
+                return printed && File.Exists(full) ? "" : "The PDF was not written.";
             } catch (System.Exception e) {
                 // A view that never became ready is let go, so that the next write makes it anew.
                 if (web?.CoreWebView2 == null) { Dispose(); web = null; }
