@@ -53,14 +53,14 @@ public partial class MainWindow : Lantario.LantarioWindow
                     // Moves the selection one row up or down the list, and gives that row focus.
                     var ordered = items.Where(i => i is not Aisle).ToList();
                     if (ordered.Count == 0) break;
-                    var at = messages.SelectedItem as MessageItem;
+                    var current = messages.SelectedItem as MessageItem;
                     // -1 means nothing usable is selected, so the step above falls back to row 0.
-                    var at2 = at == null ? -1 : ordered.IndexOf(at);
+                    var from = current == null ? -1 : ordered.IndexOf(current);
                     // An unknown or missing selection starts at the first row, and the index is
                     // clamped at both ends. With 5 rows and row 4 selected, "next" stays on 4.
-                    var at1 = at2 < 0 ? 0 : m == "next" ? Math.Min(at2 + 1, ordered.Count - 1) : Math.Max(at2 - 1, 0);
-                    messages.SelectedItem = ordered[at1]; messages.ScrollIntoView(ordered[at1]);
-                    if (messages.ItemContainerGenerator.ContainerFromItem(ordered[at1]) is ListBoxItem c1) c1.Focus();
+                    var to = from < 0 ? 0 : m == "next" ? Math.Min(from + 1, ordered.Count - 1) : Math.Max(from - 1, 0);
+                    messages.SelectedItem = ordered[to]; messages.ScrollIntoView(ordered[to]);
+                    if (messages.ItemContainerGenerator.ContainerFromItem(ordered[to]) is ListBoxItem container) container.Focus();
                     break;
                 }
             case "archive":
