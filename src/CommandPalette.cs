@@ -187,9 +187,9 @@ class CommandPalette : Window
         void Row(string title, string detail, Action run, string glyph)
         {
             var row = new DockPanel();
-            var accounts = new TextBlock { Text = detail, Foreground = Ui.Secondary };
-            DockPanel.SetDock(accounts, Dock.Right);
-            row.Children.Add(accounts);
+            var detailText = new TextBlock { Text = detail, Foreground = Ui.Secondary };
+            DockPanel.SetDock(detailText, Dock.Right);
+            row.Children.Add(detailText);
             var icon = Ui.Icon(glyph, 14, Ui.Secondary);
             icon.Width = 18;
             icon.Margin = new Thickness(0, 0, 10, 0);
