@@ -63,7 +63,7 @@ public partial class SettingsWindow : Window
             Appearance.Save();
         };
         ShowFinancialStart(status.FinancialStart);
-        void financialChanged(object? _, SelectionChangedEventArgs _1)
+        void financialChanged(object? sender, SelectionChangedEventArgs e)
         {
             if (showing || FinancialMonth.SelectedItem is not ComboBoxItem { Tag: int m } || FinancialDay.SelectedItem is not ComboBoxItem { Tag: int dayOfMonth })
             {
