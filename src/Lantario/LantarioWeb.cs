@@ -136,7 +136,7 @@ namespace Lantario {
 
         /// <summary>What a page may load. The default keeps a body to itself:
         /// nothing runs and nothing comes from elsewhere.</summary>
-        public string Policy { get; set; } = "default-src 'none'; style-src 'unsafe-inline'; img-src data: cid:";
+        public string Policy { get; set; } = LantarioWeb.HtmlPolicy;
 
         /// <summary>Let a body's remote pictures load over http and https.</summary>
         public bool Remote { get; set; } = false;
@@ -243,7 +243,7 @@ namespace Lantario {
     public sealed class LantarioPdfWriter: System.IDisposable {
 
         /// <summary>The policy a page is shown under — as for <see cref="LantarioHtmlView.Policy"/>.</summary>
-        public string Policy { get; set; } = "default-src 'none'; style-src 'unsafe-inline'; img-src data: cid:";
+        public string Policy { get; set; } = LantarioWeb.HtmlPolicy;
 
         /// <summary>Let a body's own pictures come — as for <see cref="LantarioHtmlView.Remote"/>.</summary>
         public bool Remote { get; set; } = false;
