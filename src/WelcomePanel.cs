@@ -215,7 +215,7 @@ internal class WelcomePanel : ScrollViewer
             Background = Ui.Card,
             BorderBrush = Ui.CardStroke,
             BorderThickness = new Thickness(1),
-            CornerRadius = new CornerRadius(10),
+            CornerRadius = new CornerRadius(Ui.CardRadius),
             Padding = new Thickness(14),
             Margin = new Thickness(6),
         };
