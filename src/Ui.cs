@@ -185,7 +185,7 @@ internal static class Ui
 		var label = new TextBlock
 		{
 			Text = name, Foreground = Secondary,
-			Margin = new Thickness(0, 4, CardRadius, 4), HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Center,
+			Margin = new Thickness(0, 4, 10, 4), HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Center,
 		};
 		Grid.SetRow(label, row);
 		Grid.SetRow(value, row);
@@ -275,9 +275,9 @@ internal static class Ui
 		var b = new Grid();
 		b.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 		b.ColumnDefinitions.Add(new ColumnDefinition());
-		var mark = Icon(glyph, Ui.S4, Caution);
+		var mark = Icon(glyph, 16, Caution);
 		mark.VerticalAlignment = VerticalAlignment.Top;
-		mark.Margin = new Thickness(0, 2, CardRadius, 0);
+		mark.Margin = new Thickness(0, 2, 10, 0);
 		b.Children.Add(mark);
 		b.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 		var note = new TextBlock { Text = text, TextWrapping = TextWrapping.Wrap, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 2, S3, 2) };
@@ -287,12 +287,11 @@ internal static class Ui
 		foreach (var button in buttons) panel.Children.Add(button);
 		Grid.SetColumn(panel, 2);
 		b.Children.Add(panel);
-		// The bottom margin reuses PanelRadius as spacing, separating the notice from what
-		// follows.
+		// The bottom margin separates the notice from what follows.
 		return new Border
 		{
 			Child = b, Background = CautionTint, CornerRadius = new CornerRadius(8),
-			Padding = new Thickness(S3, 8, S3, 8), Margin = new Thickness(0, 0, 0, PanelRadius),
+			Padding = new Thickness(S3, 8, S3, 8), Margin = new Thickness(0, 0, 0, 14),
 		};
 	}
 
@@ -316,7 +315,7 @@ internal static class Ui
 		{
 			Child = content, Background = Card, BorderBrush = CardStroke, BorderThickness = new Thickness(1),
 			CornerRadius = new CornerRadius(CardRadius),
-			Padding = new Thickness(PanelRadius, CardRadius, PanelRadius, S3),
+			Padding = new Thickness(14, 10, 14, S3),
 		});
 		return group;
 	}
@@ -332,7 +331,7 @@ internal static class Ui
 		header.Children.Add(new TextBlock { Text = title, FontWeight = FontWeights.SemiBold, FontSize = SubheadingSize, TextWrapping = TextWrapping.Wrap, VerticalAlignment = VerticalAlignment.Center });
 		// While a job is working a bar beside its title shows it, moving
 		// unless the person has asked for reduced motion.
-		if (running) header.Children.Add(new ProgressBar { IsIndeterminate = !Motion.Reduced, Width = Ui.S4, Height = 4, Margin = new Thickness(8, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
+		if (running) header.Children.Add(new ProgressBar { IsIndeterminate = !Motion.Reduced, Width = 16, Height = 4, Margin = new Thickness(8, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
 		body.Children.Add(header);
 		foreach (var d in details) body.Children.Add(d);
 		// The negative left margin cancels the 3-unit margin each button from this file carries,
@@ -375,11 +374,11 @@ internal static class Ui
 		new() { Text = text, FontWeight = FontWeights.SemiBold, Margin = new Thickness(0, Ui.S3, 0, 4) };
 
 	/// <summary>Type sizes on the person's text scale.</summary>
-	public static double TitleSize => Font(S5);
+	public static double TitleSize => Font(20);
 	public static double HeadingSize => Font(17);
-	public static double SubheadingSize => Font(PanelRadius);
+	public static double SubheadingSize => Font(14);
 	public static double BodySize => Font(13);
-	public static double CaptionSize => Font(S3);
+	public static double CaptionSize => Font(12);
 	/// <summary>A section: its controls set apart from the ones before and after.</summary>
 	public static SolidColorBrush CardFill => Card;
 	/// <summary>A repeated entry inside a section.</summary>
