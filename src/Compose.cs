@@ -478,7 +478,7 @@ class Compose : Window
 		Fit();
 		await lastSave;
 		var request = Request(sendAt);
-		var (response, failure) = await w.TryAsk(v => WorkerApi.SendRequestAsync(v, request));
+		var (response, failure) = await w.TryAsk(v => WorkerApi.SendAsync(v, request));
 		if (response == null)
 		{
 			// The message was not sent: what is written is kept, and only the send is given up.

@@ -1658,16 +1658,14 @@ public static class WorkerApi
         return Read<List<Nearest>>(reply) ?? new List<Nearest>();
     }
 
-    /// <inheritdoc cref="WorkerApi.SendRequestAsync(LantarioClient, SendRequest, CancellationToken)"/>
-    public static Task<Sent> SendRequestAsync(this LantarioClient lantario, SendRequest request) => lantario.SendRequestAsync(request, default);
+    /// <inheritdoc cref="WorkerApi.SendAsync(LantarioClient, SendRequest, CancellationToken)"/>
+    public static Task<Sent> SendAsync(this LantarioClient lantario, SendRequest request) => lantario.SendAsync(request, default);
 
     /// <summary>
     /// Send a message.
     /// </summary>
-    public static async Task<Sent> SendRequestAsync(this LantarioClient lantario, SendRequest request, CancellationToken cancel)
+    public static async Task<Sent> SendAsync(this LantarioClient lantario, SendRequest request, CancellationToken cancel)
     {
-        // The method is named SendRequestAsync, but the worker's request name is "send". Searching
-        // for the method name won't find the wire name.
         var reply = await lantario.CallAsync("send", request, cancel).ConfigureAwait(false);
         return Read<Sent>(reply) ?? new Sent();
     }
