@@ -152,7 +152,7 @@ class StorageWindow : Window
                     var moved = await w.Ask(v => WorkerApi.RemoveDuplicatesAsync(v, new RemoveDuplicatesRequest { Email = email }));
                     // Reloading lists whatever duplicates the service still finds, and passes the
                     // moved count for display when none remain.
-                    if (moved is not null) await LoadDuplicates($"{moved.ValueMoved:N0} extra copies were moved to the trash.");
+                    if (moved is not null) await LoadDuplicates($"{moved.Count:N0} extra copies were moved to the trash.");
                 });
                 remove.HorizontalAlignment = HorizontalAlignment.Right;
                 // The button is docked before the filling table, because a DockPanel gives its
