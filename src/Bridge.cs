@@ -1,9 +1,6 @@
 using System.Net.Http;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Windows;
-using Microsoft.Web.WebView2.Core;
-using Microsoft.Web.WebView2.Wpf;
 
 namespace Vellenor;
 
