@@ -71,15 +71,15 @@ internal class FilesTab : Grid
         ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(200) });
         ColumnDefinitions.Add(new ColumnDefinition());
 
-        foreach (var (tag, item, glyph) in Kinds)
+        foreach (var (tag, label, glyph) in Kinds)
         {
             var li = new ListBoxItem
             {
-                Content = Ui.Labelled(glyph, item, Ui.Secondary),
+                Content = Ui.Labelled(glyph, label, Ui.Secondary),
                 Tag = tag,
                 Padding = new Thickness(8, 4, 8, 4)
             };
-            AutomationProperties.SetName(li, item);
+            AutomationProperties.SetName(li, label);
             kinds.Items.Add(li);
         }
         kinds.SelectedIndex = 0;
