@@ -26,7 +26,7 @@ internal class TileRow : StackPanel
 
     void Fill()
     {
-        if (DataContext is not TileRowItem tri)
+        if (DataContext is not TileRowItem item)
         {
             foreach (var tile in Children.OfType<FileTile>())
                 tile.Show(null, null, 0);
@@ -34,20 +34,20 @@ internal class TileRow : StackPanel
         }
 
         // Tiles are only added, never removed; surplus ones stay collapsed and cleared for reuse.
-        while (Children.Count < tri.Files.Count)
+        while (Children.Count < item.Files.Count)
             Children.Add(new FileTile());
 
         for (var i = 0; i < Children.Count; i++)
         {
             var tile = (FileTile)Children[i];
-            tile.Visibility = i < tri.Files.Count ? Visibility.Visible : Visibility.Collapsed;
-            tile.Show(i < tri.Files.Count ? tri.Files[i] : null, tri.Tab, tri.Width);
+            tile.Visibility = i < item.Files.Count ? Visibility.Visible : Visibility.Collapsed;
+            tile.Show(i < item.Files.Count ? item.Files[i] : null, item.Tab, item.Width);
             // Only the last visible tile lacks the 14 gap: three files give 14, 14, 0.
-            tile.Margin = new Thickness(0, 0, i < tri.Files.Count - 1 ? 14 : 0, 0);
+            tile.Margin = new Thickness(0, 0, i < item.Files.Count - 1 ? 14 : 0, 0);
         }
 
         // Fill also runs on rebinding while off screen; the tab hears only when loaded.
         if (IsLoaded)
-            tri.Tab.Shown(tri);
+            item.Tab.Shown(item);
     }
 }
