@@ -13,7 +13,7 @@ internal class TileRow : StackPanel
     public TileRow()
     {
         Orientation = System.Windows.Controls.Orientation.Horizontal;
-        Margin = new Thickness(0, 0, 0, 14);
+        Margin = new Thickness(0, 0, 0, FilesTab.Spacing);
 
         DataContextChanged += (_, _) => Fill();
         Loaded += (_, _) => Fill();
@@ -43,7 +43,7 @@ internal class TileRow : StackPanel
             tile.Visibility = i < item.Files.Count ? Visibility.Visible : Visibility.Collapsed;
             tile.Show(i < item.Files.Count ? item.Files[i] : null, item.Tab, item.Width);
             // Only the last visible tile lacks the 14 gap: three files give 14, 14, 0.
-            tile.Margin = new Thickness(0, 0, i < item.Files.Count - 1 ? 14 : 0, 0);
+            tile.Margin = new Thickness(0, 0, i < item.Files.Count - 1 ? FilesTab.Spacing : 0, 0);
         }
 
         // Fill also runs on rebinding while off screen; the tab hears only when loaded.
