@@ -428,8 +428,8 @@ class PdfSaveWindow : Window
     {
         // Only the latest load may show its folders: an earlier one is for accounts since changed.
         int mine = ++foldersAsked;
-        Sidebar? one = await w.Ask(v => WorkerApi.MailboxesAsync(v, new() { Emails = ChosenAccounts }));
-        if (one is null || mine != foldersAsked) return;
+        Sidebar? sidebar = await w.Ask(v => WorkerApi.MailboxesAsync(v, new() { Emails = ChosenAccounts }));
+        if (sidebar is null || mine != foldersAsked) return;
         List<FolderChoice> every = [];
         void Custom(IEnumerable<Folder> fs)
         {
@@ -442,9 +442,9 @@ class PdfSaveWindow : Window
                 Custom(f.Children);
             }
         }
-        Custom(one.Folders);
+        Custom(sidebar.Folders);
         // These kinds are left out of the folders to save from.
-        foreach (Mailbox m in one.Mailboxes.Where(m => m.Kind is not ("starred" or "important" or "deleted")))
+        foreach (Mailbox m in sidebar.Mailboxes.Where(m => m.Kind is not ("starred" or "important" or "deleted")))
             every.Add(new(m.Key, m.Name, true));
         folders = every;
         // A folder ticked before and held by none of the accounts any more is dropped. With
