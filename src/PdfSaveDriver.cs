@@ -43,7 +43,6 @@ static class PdfSaveDriver
     {
         writer ??= new LantarioPdfWriter("vellenor");
         Task<PDFPages?>? ahead = null;
-        PDFPages? last;
         while (w.Status.PdfSave.State == "saving")
         {
             // A batch already asked for during the last write is used in place of a new request.
@@ -65,7 +64,7 @@ static class PdfSaveDriver
             ahead = Next(w);
             await Write(w, pages.Pages); // the next batch renders while this one is written
         }
-        if (ahead is not null && (last = await ahead) is { Pages: { } tail } && tail.Count > 0)
+        if (ahead is not null && await ahead is { Pages: { } tail } && tail.Count > 0)
         {
             await Write(w, tail); // a cancel came after the next batch was asked for: those pages are still written
         }
