@@ -52,7 +52,7 @@ class StorageWindow : Window
             List<string> senderKeys = null!;
             senderKeys = report.Senders.Select(g => g.Key).ToList();
             senders = Table(["Sender", "Messages", "Size"],
-                report.Senders.Select(g => new object[] { g.Name, g.Count.ToString("N0"), Format.Size(g.Bytes), g.Key, g.Name != g.Key ? (object)Visibility.Visible : Visibility.Collapsed }), twoLines: true);
+                report.Senders.Select(g => new object[] { g.Name, g.Count.ToString("N0"), Format.Size(g.Bytes), g.Key, g.Name != g.Key ? Visibility.Visible : Visibility.Collapsed }), twoLines: true);
 
             // Right-click on a sender archives or deletes that sender's messages,
             // or shows the sender.
