@@ -46,12 +46,8 @@ class StorageWindow : Window
             summary.Text = $"{report.Messages:N0} messages take {Format.Size(report.Bytes)} at the mail service."
                 + (report.Purged > 0 ? $" vellenor also keeps {report.Purged:N0} messages that the service has deleted, which take {Format.Size(report.PurgedBytes)}." : "");
 
-            // Declared before the lambdas that capture them; the menu handlers read them only
-            // after they are assigned.
-            ListView senders = null!;
-            List<string> senderKeys = null!;
-            senderKeys = report.Senders.Select(g => g.Key).ToList();
-            senders = Table(["Sender", "Messages", "Size"],
+            List<string> senderKeys = report.Senders.Select(g => g.Key).ToList();
+            ListView senders = Table(["Sender", "Messages", "Size"],
                 report.Senders.Select(g => new object[] { g.Name, g.Count.ToString("N0"), Format.Size(g.Bytes), g.Key, g.Name != g.Key ? Visibility.Visible : Visibility.Collapsed }), twoLines: true);
 
             // Right-click on a sender archives or deletes that sender's messages,
