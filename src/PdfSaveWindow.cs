@@ -311,11 +311,11 @@ class PdfSaveWindow : Window
         showing = true;
         ShowAccounts();
         everyFolder.IsChecked = sel.EveryFolder;
-        once.SelectedIndex = sel.Once == false ? 0 : 1;
+        once.SelectedIndex = sel.Once ? 1 : 0;
         group.SelectedItem = group.Items.Cast<ComboBoxItem>().FirstOrDefault(i => (string)i.Tag == sel.Group) ?? group.Items[0];
         together.IsChecked = sel.Together;
         apart.IsChecked = !sel.Together;
-        perConversation.SelectedIndex = sel.PerConversation == true ? 1 : 0;
+        perConversation.SelectedIndex = sel.PerConversation ? 1 : 0;
         attachments.IsChecked = sel.Attachments;
         embed.IsChecked = sel.Embed;
         keepEml.IsChecked = sel.KeepEml;
