@@ -228,12 +228,12 @@ class ContactEditor : StackPanel {
         [.. CultureInfo.InvariantCulture.DateTimeFormat.MonthNames.Take(12)];
 
     UIElement Birthday(string value) {
-        var (index, month, year) = BirthdayParts(value);
+        var (day, month, year) = BirthdayParts(value);
         // Index 0 is the "Day" prompt, so the selected index equals the day number and Save can
         // pass SelectedIndex straight to BirthdayText.
         birthDay.ItemsSource = new[] { "Day" }.Concat(Enumerable.Range(1, 31).Select(i => i.ToString(CultureInfo.InvariantCulture))).ToList();
         // Out-of-range parts fall back to the prompt, which BirthdayText reads as not chosen.
-        birthDay.SelectedIndex = index is > 0 and <= 31 ? index : 0;
+        birthDay.SelectedIndex = day is > 0 and <= 31 ? day : 0;
         AutomationProperties.SetName(birthDay, "Day of the birthday");
         birthMonth.ItemsSource = new[] { "Month" }.Concat(Months).ToList();
         birthMonth.SelectedIndex = month is > 0 and <= 12 ? month : 0;
@@ -366,20 +366,20 @@ class ContactEditor : StackPanel {
             row.Children.Add(remove);
             row.Children.Add(Ui.Prompted(parts["street"], "Street"));
             panel.Children.Add(row);
-            Grid three = new();
+            Grid cityRow = new();
             foreach (var (key, label, star) in new[] {
                 ("city", "City", 1.0), ("region", "State", 1.0),
                 ("postalCode", "Postcode", 0.0), ("country", "Country", 1.0)
             }) {
-                three.ColumnDefinitions.Add(new ColumnDefinition {
+                cityRow.ColumnDefinitions.Add(new ColumnDefinition {
                     Width = star > 0 ? new GridLength(star, GridUnitType.Star) : new GridLength(Ui.Font(90))
                 });
                 var boxWithLabel = Ui.Prompted(parts[key], label);
                 // Each field goes in the column just added.
-                Grid.SetColumn(boxWithLabel, three.ColumnDefinitions.Count - 1);
-                three.Children.Add(boxWithLabel);
+                Grid.SetColumn(boxWithLabel, cityRow.ColumnDefinitions.Count - 1);
+                cityRow.Children.Add(boxWithLabel);
             }
-            panel.Children.Add(three);
+            panel.Children.Add(cityRow);
             rows.Add(item);
             box.Children.Add(panel);
         }
