@@ -127,10 +127,10 @@ class ContactChoicesWindow : Window
     UIElement Header(List<ContactChoice> pairs)
     {
         // Only a choice between exactly two accounts gets a heading.
-        var sides = new StackPanel { Margin = new Thickness(0, 10, 0, 4) };
+        var heading = new StackPanel { Margin = new Thickness(0, 10, 0, 4) };
         // The pattern matches only when the first choice has exactly two sides. Anything else gets
         // an empty panel with no heading or buttons.
-        if (pairs.FirstOrDefault() is not { Sides: [var a, var b] } first) return sides;
+        if (pairs.FirstOrDefault() is not { Sides: [var a, var b] } first) return heading;
         var name = first.Both ? a.Account + " ⇄ " + b.Account : a.Account + " → " + b.Account;
         // Set the same answer for every person under this heading, and tick
         // them, keeping the rows on screen in step.
@@ -164,9 +164,9 @@ class ContactChoicesWindow : Window
             }));
         }
 
-        sides.Children.Add(new TextBlock { Text = name, FontWeight = FontWeights.SemiBold, TextWrapping = TextWrapping.Wrap });
-        sides.Children.Add(keepAll);
-        return sides;
+        heading.Children.Add(new TextBlock { Text = name, FontWeight = FontWeights.SemiBold, TextWrapping = TextWrapping.Wrap });
+        heading.Children.Add(keepAll);
+        return heading;
     }
 
     UIElement Row(ContactChoice c)
@@ -269,12 +269,12 @@ class ContactChoicesWindow : Window
 
     void Buttons()
     {
-        var n = Choices();
-        var chosen = n.Count(c => ticked.Contains(ContactChoosing.Key(c)));
-        all.Visibility = n.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+        var choices = Choices();
+        var chosen = choices.Count(c => ticked.Contains(ContactChoosing.Key(c)));
+        all.Visibility = choices.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
         // The label reads Select None only when every listed person is ticked. This matches
         // SelectAll, which then clears them all.
-        Ui.Rename(all, n.Count > 0 && chosen == n.Count ? "Select None" : "Select All");
+        Ui.Rename(all, choices.Count > 0 && chosen == choices.Count ? "Select None" : "Select All");
         Ui.Rename(save, saving ? "Keeping…" : chosen == 0 ? "Keep Selected" : $"Keep {chosen:N0} Selected");
         save.IsEnabled = !saving && chosen > 0;
     }
