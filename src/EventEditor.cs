@@ -65,11 +65,11 @@ internal class EventEditor : Window
         summary = new TextBox { Text = e?.Summary ?? "", FontSize = Ui.Font(20),
             FontWeight = FontWeights.SemiBold, Margin = new Thickness(0, 0, 0, 6) };
         form.Children.Add(Ui.Prompted(summary, "Title"));
-        var back = new StackPanel { Orientation = Orientation.Horizontal,
+        var calendarRow = new StackPanel { Orientation = Orientation.Horizontal,
             Margin = new Thickness(0, 0, 0, 4) };
         var dot = new Ellipse { Width = 10, Height = 10, Fill = Ui.Colour(calendar.Color),
             Margin = new Thickness(2, 0, 8, 0), VerticalAlignment = VerticalAlignment.Center };
-        back.Children.Add(dot);
+        calendarRow.Children.Add(dot);
         if (e == null)
         {
             bool several = cals.Select(c => c.Account).Distinct().Count() > 1;
@@ -98,11 +98,11 @@ internal class EventEditor : Window
                     ShowReminders(c.Reminder);
                 }
             };
-            back.Children.Add(which);
+            calendarRow.Children.Add(which);
         }
-        else back.Children.Add(new TextBlock { Text = calendar.Name, Foreground = Ui.Secondary,
+        else calendarRow.Children.Add(new TextBlock { Text = calendar.Name, Foreground = Ui.Secondary,
             VerticalAlignment = VerticalAlignment.Center });
-        form.Children.Add(back);
+        form.Children.Add(calendarRow);
 
         var grid = Ui.Form();
         allDay = new CheckBox { Content = "All day", IsChecked = e?.AllDay ?? false,
@@ -242,9 +242,9 @@ internal class EventEditor : Window
         guestList.Visibility = guests.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
         // Without guests there is no one to email. Unchecking here keeps a hidden box from sending
         // mail.
-        var others = ownsGuests ? guests.Count > 0 : e != null && e.Guests.Count > 0;
-        notify.Visibility = others ? Visibility.Visible : Visibility.Collapsed;
-        if (!others) notify.IsChecked = false;
+        var anyGuests = ownsGuests ? guests.Count > 0 : e != null && e.Guests.Count > 0;
+        notify.Visibility = anyGuests ? Visibility.Visible : Visibility.Collapsed;
+        if (!anyGuests) notify.IsChecked = false;
     }
 
     // The box is split at commas, semicolons and spaces; each part that is an address
@@ -350,8 +350,8 @@ internal class EventEditor : Window
         if (series) { req.Series = e!.Series; req.Was = e.Start; }
         // Guests are compared as lower-case sets, so reordering or changing case alone does not
         // rewrite the list.
-        var others = (e?.Guests ?? new()).Select(g => g.ToLowerInvariant()).ToHashSet();
-        if (ownsGuests && !guests.Select(g => g.ToLowerInvariant()).ToHashSet().SetEquals(others))
+        var before = (e?.Guests ?? new()).Select(g => g.ToLowerInvariant()).ToHashSet();
+        if (ownsGuests && !guests.Select(g => g.ToLowerInvariant()).ToHashSet().SetEquals(before))
         {
             req.Guests = guests.ToList();
             req.SetGuests = true;
