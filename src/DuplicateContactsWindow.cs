@@ -34,7 +34,7 @@ internal class DuplicateContactsWindow : Window
 
     // The groups as the worker gave them, joined where the person combined them; the ticks refer to each group by its id
     private List<ContactGroup>?          groups;
-    private readonly HashSet<string>     left   = [];
+    private readonly HashSet<string>     leftOut = [];
     private readonly HashSet<string>     ticked = [];
     private readonly Dictionary<string, CheckBox> ticks = [];
     private bool merging;
@@ -144,13 +144,13 @@ internal class DuplicateContactsWindow : Window
     private static string Id(ContactGroup g) => string.Join("|", g.Contacts.Select(c => c.ResourceName));
 
     // The card the others are combined into, chosen among those the person has left ticked; the first of the group when there is none
-    private string Kept(ContactGroup g) => Merging.Keeps(g.Contacts.Where(c => !left.Contains(c.ResourceName)))?.ResourceName ?? g.Contacts[0].ResourceName;
+    private string Kept(ContactGroup g) => Merging.Keeps(g.Contacts.Where(c => !leftOut.Contains(c.ResourceName)))?.ResourceName ?? g.Contacts[0].ResourceName;
 
     /// <summary>
     /// The resource names still ticked in the group, in the group's order; the contacts left out
     /// are never merged.
     /// </summary>
-    private List<string> Combined(ContactGroup g) => g.Contacts.Select(c => c.ResourceName).Where(rn => !left.Contains(rn)).ToList();
+    private List<string> Combined(ContactGroup g) => g.Contacts.Select(c => c.ResourceName).Where(rn => !leftOut.Contains(rn)).ToList();
 
     private string CombineWords(ContactGroup g)
     {
@@ -291,14 +291,14 @@ internal class DuplicateContactsWindow : Window
                 {
                     Text         = text,
                     TextWrapping = TextWrapping.Wrap,
-                    Foreground   = left.Contains(contact.ResourceName) ? Ui.Secondary : Ui.Primary,
+                    Foreground   = leftOut.Contains(contact.ResourceName) ? Ui.Secondary : Ui.Primary,
                 };
 
                 // Ticked unless the person has left the contact out
                 CheckBox one = new()
                 {
                     Content    = label,
-                    IsChecked  = !left.Contains(contact.ResourceName),
+                    IsChecked  = !leftOut.Contains(contact.ResourceName),
                     Margin     = new Thickness(0, 2, 0, 0),
                     ToolTip    = "Combine this contact with the others ticked",
                 };
@@ -309,8 +309,8 @@ internal class DuplicateContactsWindow : Window
                 string rn = contact.ResourceName;
                 one.Click += (_, _) =>
                 {
-                    if (one.IsChecked is true) left.Remove(rn);
-                    else left.Add(rn);
+                    if (one.IsChecked is true) leftOut.Remove(rn);
+                    else leftOut.Add(rn);
 
                     label.Foreground = one.IsChecked is true ? Ui.Primary : Ui.Secondary;
                     // What is kept as the card named for the person changes with what is combined
