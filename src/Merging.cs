@@ -184,8 +184,8 @@ internal static class Merging
 		{
 			// Only letters count, so "J. SMITH 2" is judged on "JSMITH". A name with no letters
 			// skips the capitals test.
-			var self = new string(name.Where(char.IsLetter).ToArray());
-			if (self.Length > 0 && self == self.ToUpperInvariant()) return false;
+			var letters = new string(name.Where(char.IsLetter).ToArray());
+			if (letters.Length > 0 && letters == letters.ToUpperInvariant()) return false;
 			// The first word is lowercased and its dots trimmed, so "Dr." and "dr" both match
 			// "dr".
 			var first = name.Split(' ', StringSplitOptions.RemoveEmptyEntries).FirstOrDefault()?
