@@ -80,12 +80,12 @@ internal class ContactsFileWindow : Window
 
   async Task Load()
   {
-    var (record, error) = await w.TryAsk(v => WorkerApi.ReadContactsFileAsync(v, new ReadContactsFileRequest { Path = path }));
-    // A null record means the read failed; the fallback text covers a failure that came back
+    var (cards, error) = await w.TryAsk(v => WorkerApi.ReadContactsFileAsync(v, new ReadContactsFileRequest { Path = path }));
+    // A null list means the read failed; the fallback text covers a failure that came back
     // without a message.
-    if (record is null) { problem.Text = error ?? "The file could not be read."; return; }
+    if (cards is null) { problem.Text = error ?? "The file could not be read."; return; }
 
-    foreach (var c in record)
+    foreach (var c in cards)
     {
       var inner = new StackPanel();
       inner.Children.Add(new TextBlock { Text = NameOf(c) });
@@ -98,7 +98,7 @@ internal class ContactsFileWindow : Window
     }
     // An empty file still calls Counted, which leaves the button reading "Add 0 Contacts" and
     // disabled.
-    if (record.Count == 0) list.Children.Add(new TextBlock { Text = "There are no contacts in this file.", Foreground = Ui.Secondary });
+    if (cards.Count == 0) list.Children.Add(new TextBlock { Text = "There are no contacts in this file.", Foreground = Ui.Secondary });
     Counted();
   }
 
