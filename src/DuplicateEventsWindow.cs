@@ -70,9 +70,7 @@ class DuplicateEventsWindow : Window
         DockPanel.SetDock(top, Dock.Top);
         sizer.Children.Add(top);
 
-        var (bottom, a, m) = Merging.Foot(Close, SelectAll, Merge);
-        all = a;
-        merge = m;
+        (DockPanel bottom, all, merge) = Merging.Foot(Close, SelectAll, Merge);
         DockPanel.SetDock(bottom, Dock.Bottom);
         sizer.Children.Add(bottom);
         progress = new Merging.Bar(w, "events");
