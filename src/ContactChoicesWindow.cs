@@ -33,7 +33,7 @@ class ContactChoicesWindow : Window
         var page = new DockPanel { Margin = new Thickness(20) };
 
         var head = new StackPanel();
-        head.Children.Add(new TextBlock { Text = Title, FontSize = Ui.Font(20), FontWeight = FontWeights.SemiBold, Margin = new Thickness(0, 0, 0, 10) });
+        head.Children.Add(new TextBlock { Text = Title, FontSize = Ui.TitleSize, FontWeight = FontWeights.SemiBold, Margin = new Thickness(0, 0, 0, 10) });
         head.Children.Add(new TextBlock { Text = "Each of these people is in both accounts, and the two contacts differ in a detail " +
             "of which a contact can keep only one, such as the birthday or the notes. Choose which " +
             "contact to keep, or merge both. Either way, the contact kept has every phone number, " +
@@ -186,7 +186,7 @@ class ContactChoicesWindow : Window
         DockPanel.SetDock(tick, Dock.Left);
         row.Children.Add(tick);
         var parts = new StackPanel();
-        parts.Children.Add(new TextBlock { Text = c.Why, Foreground = Ui.Secondary, FontSize = Ui.Font(12), TextWrapping = TextWrapping.Wrap });
+        parts.Children.Add(new TextBlock { Text = c.Why, Foreground = Ui.Secondary, FontSize = Ui.CaptionSize, TextWrapping = TextWrapping.Wrap });
 
         // A fresh group name per row keeps every row's buttons in their own group. Rows within a
         // window, and rows from an earlier redraw, never uncheck each other.

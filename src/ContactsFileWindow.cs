@@ -30,7 +30,7 @@ internal class ContactsFileWindow : Window
     WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
     var panel = new DockPanel { Margin = new Thickness(20) };
-    var heading = new TextBlock { Text = "Add Contacts", FontSize = Ui.Font(20), FontWeight = FontWeights.SemiBold,
+    var heading = new TextBlock { Text = "Add Contacts", FontSize = Ui.TitleSize, FontWeight = FontWeights.SemiBold,
       Margin = new Thickness(0, 0, 0, 10) };
     DockPanel.SetDock(heading, Dock.Top);
     panel.Children.Add(heading);

@@ -142,7 +142,7 @@ class DuplicateEventsWindow : Window
             tick.Click += (_, _) => { if (tick.IsChecked == true) ticked.Add(id); else ticked.Remove(id); Buttons(); };
             ticks[id] = tick;
             var inner = new StackPanel();
-            inner.Children.Add(new TextBlock { Text = g.Why, Foreground = Ui.Secondary, FontSize = Ui.Font(12), TextWrapping = TextWrapping.Wrap });
+            inner.Children.Add(new TextBlock { Text = g.Why, Foreground = Ui.Secondary, FontSize = Ui.CaptionSize, TextWrapping = TextWrapping.Wrap });
             if (g.Note != "")
             {
                 var why = new DockPanel { Margin = new Thickness(0, 4, 0, 0) };
@@ -151,7 +151,7 @@ class DuplicateEventsWindow : Window
                 icon.Margin = new Thickness(0, 2, 6, 0);
                 DockPanel.SetDock(icon, Dock.Left);
                 why.Children.Add(icon);
-                why.Children.Add(new TextBlock { Text = g.Note, FontSize = Ui.Font(12), TextWrapping = TextWrapping.Wrap });
+                why.Children.Add(new TextBlock { Text = g.Note, FontSize = Ui.CaptionSize, TextWrapping = TextWrapping.Wrap });
                 inner.Children.Add(why);
             }
             // Each group gets its own radio group name, so a choice in one group does not clear
