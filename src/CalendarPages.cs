@@ -195,7 +195,7 @@ class EventDetail : Popup
             Background = Ui.Surface,
             BorderBrush = CardStroke,
             BorderThickness = new Thickness(1),
-            CornerRadius = new CornerRadius(10),
+            CornerRadius = new CornerRadius(CardRadius),
             Padding = new Thickness(16, 14, 16, 12),
             Margin = new Thickness(0, 0, 12, 12),
             Effect = new DropShadowEffect { BlurRadius = 16, ShadowDepth = 3, Opacity = 0.22 },

@@ -236,7 +236,7 @@ internal class EventEditor : Window
             remove.Margin = new Thickness(4, 0, 0, 0);
             remove.Content = Ui.Icon("\uE711", 9, Ui.Secondary);
             row.Children.Add(remove);
-            guestList.Children.Add(new Border { Child = row, Background = Ui.Card, CornerRadius = new CornerRadius(10),
+            guestList.Children.Add(new Border { Child = row, Background = Ui.Card, CornerRadius = new CornerRadius(Ui.CardRadius),
                 Padding = new Thickness(8, 1, 2, 1), Margin = new Thickness(0, 2, 4, 2) });
         }
         guestList.Visibility = guests.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
