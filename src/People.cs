@@ -3,8 +3,6 @@ using System.Text.Json.Serialization;
 
 namespace Vellenor;
 
-// === People ===
-
 public sealed class PeopleConfig {
     /// <summary>
     /// Settings for finding people in one account's mail. Each minimum count defaults to 0 when
