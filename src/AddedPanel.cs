@@ -35,11 +35,11 @@ internal class AddedPanel : DockPanel
     {
         // The worker is asked per contact account. A failure shows the error and leaves an empty
         // list with the empty-state line.
-        var (test, what) = await w.TryAsk(v => WorkerApi.AutoAddedPeopleAsync(v, new() { Emails = d.ContactAccounts }));
-        problem.Text = what ?? "";
-        problem.Visibility = what == null ? Visibility.Collapsed : Visibility.Visible;
+        var (added, error) = await w.TryAsk(v => WorkerApi.AutoAddedPeopleAsync(v, new() { Emails = d.ContactAccounts }));
+        problem.Text = error ?? "";
+        problem.Visibility = error == null ? Visibility.Collapsed : Visibility.Visible;
         list.Children.Clear();
-        var people = test ?? [];
+        var people = added ?? [];
         if (people.Count == 0) _ = list.Children.Add(Ui.Empty("vellenor has added nobody by itself."));
         foreach (var p in people)
         {
@@ -48,14 +48,14 @@ internal class AddedPanel : DockPanel
             {
                 // The mark is taken before removal so undo restores exactly this contact.
                 var mark = w.UndoMark;
-                var (_, gone) = await w.TryAsk(v => WorkerApi.RemoveAutoAddedAsync(v, new() { Email = p.Account, ResourceName = p.ResourceName }));
+                var (_, failure) = await w.TryAsk(v => WorkerApi.RemoveAutoAddedAsync(v, new() { Email = p.Account, ResourceName = p.ResourceName }));
                 // The undo offer and the reload happen even when removal failed. The error is
                 // shown after the reload, which would otherwise clear it.
                 _ = await w.OfferUndo(mark, null);
                 await Load();
-                if (gone != null)
+                if (failure != null)
                 {
-                    problem.Text = gone;
+                    problem.Text = failure;
                     problem.Visibility = Visibility.Visible;
                 }
             });

@@ -371,9 +371,9 @@ internal class FoundPeoplePanel : DockPanel
 		// ticked people with three addresses between them send three addresses, while the message
 		// says two people.
 		var chosen = people.Where(p => all || ticked.Contains(p.Address)).SelectMany(p => p.Addresses).ToList();
-		var (done, note2) = await w.TryAsk(v => WorkerApi.SetAsidePeopleAsync(v, new() { Emails = d.Emails, Addresses = chosen, Note = note }));
-		if (note2 is null) { said.Text = asking == 1 ? "One person was set aside." : $"{asking:N0} people were set aside."; said.Visibility = Visibility.Visible; }
-		Problem(note2);
+		var (done, error) = await w.TryAsk(v => WorkerApi.SetAsidePeopleAsync(v, new() { Emails = d.Emails, Addresses = chosen, Note = note }));
+		if (error is null) { said.Text = asking == 1 ? "One person was set aside." : $"{asking:N0} people were set aside."; said.Visibility = Visibility.Visible; }
+		Problem(error);
 		ticked.Clear();
 		await Load();
 	}

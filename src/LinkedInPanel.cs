@@ -116,16 +116,16 @@ internal class LinkedInPanel : DockPanel
     private async Task Match()
     {
         var asked = path;
-        var (test, what) = await w.TryAsk(v => WorkerApi.MatchLinkedInAsync(v, new() { Emails = d.Emails, Path = asked }));
+        var (result, error) = await w.TryAsk(v => WorkerApi.MatchLinkedInAsync(v, new() { Emails = d.Emails, Path = asked }));
         // The match of a file since replaced by another is dropped.
         if (asked != path) return;
-        if (what != null) { problem.Text = what; problem.Visibility = Visibility.Visible; }
-        matched = test;
+        if (error != null) { problem.Text = error; problem.Visibility = Visibility.Visible; }
+        matched = result;
         // Ticks are rebuilt from scratch, so ticks from an earlier file or run never carry over.
         // After an import this unticks whatever is now marked imported.
         ticked.Clear();
         // New and a contact are things you mean: tick them. A match on name alone is a guess.
-        if (test != null) ticked.UnionWith(test.Matches.Where(x => !x.Imported && x.Match != "probable" && !x.SetAside).Select(Key));
+        if (result != null) ticked.UnionWith(result.Matches.Where(x => !x.Imported && x.Match != "probable" && !x.SetAside).Select(Key));
         Draw();
     }
 
@@ -237,29 +237,29 @@ internal class LinkedInPanel : DockPanel
         // The undo mark is taken before the worker call, so the offered undo covers exactly this
         // import.
         var mark = w.UndoMark;
-        var (test, what) = await w.TryAsk(v => WorkerApi.ImportLinkedInAsync(v, new ImportLinkedInRequest
+        var (imported, error) = await w.TryAsk(v => WorkerApi.ImportLinkedInAsync(v, new ImportLinkedInRequest
         {
             Path = path,
             Chosen = chosen,
             Lists = PeopleInMailWindow.SplitLists(listNames.Text).ToList(),
         }));
         progress.Stop();
-        if (test != null)
+        if (imported != null)
         {
             var parts = new List<string>();
-            if (test.Added > 0) parts.Add(test.Added == 1 ? "one contact was added" : $"{test.Added:N0} contacts were added");
-            if (test.Updated > 0) parts.Add(test.Updated == 1 ? "one was updated" : $"{test.Updated:N0} were updated");
+            if (imported.Added > 0) parts.Add(imported.Added == 1 ? "one contact was added" : $"{imported.Added:N0} contacts were added");
+            if (imported.Updated > 0) parts.Add(imported.Updated == 1 ? "one was updated" : $"{imported.Updated:N0} were updated");
             var s = string.Join(" and ", parts);
             // Capitalises the joined sentence. For example, added 3 and updated 1 gives "3
             // contacts were added and one was updated." When nothing changed, no message is shown.
             said.Text = s.Length > 0 ? $"{char.ToUpperInvariant(s[0])}{s[1..]}. Undo takes it back." : "";
             said.Visibility = s.Length > 0 ? Visibility.Visible : Visibility.Collapsed;
-            problem.Text = string.Join(" ", test.Problems);
-            problem.Visibility = test.Problems.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+            problem.Text = string.Join(" ", imported.Problems);
+            problem.Visibility = imported.Problems.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
         }
         else
         {
-            problem.Text = what ?? "";
+            problem.Text = error ?? "";
             problem.Visibility = Visibility.Visible;
         }
         // Cleared before the undo offer and the re-match. Match ends in Draw, which calls Buttons
