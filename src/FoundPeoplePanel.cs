@@ -421,16 +421,16 @@ internal class FoundPeoplePanel : DockPanel
 		};
 		DockPanel.SetDock(picture, Dock.Left);
 		head.Children.Add(picture);
-		var reading = new StackPanel { VerticalAlignment = VerticalAlignment.Center };
+		var naming = new StackPanel { VerticalAlignment = VerticalAlignment.Center };
 		names.TryGetValue(p.Address, out var typed);
 		var name = new TextBox { Text = typed ?? p.Name };
 		// Edits are kept by address in names. Add sends them in place of the found name, and Row
 		// shows them.
 		name.TextChanged += (_, _) => names[p.Address] = name.Text;
-		reading.Children.Add(name);
-		if (p.Guessed) reading.Children.Add(Ui.Caption("This name is a guess from their address. Check it before adding them.", true));
-		if (p.Nickname.Length > 0) reading.Children.Add(Ui.Caption("They sign their mail as " + p.Nickname + ".", true));
-		head.Children.Add(reading);
+		naming.Children.Add(name);
+		if (p.Guessed) naming.Children.Add(Ui.Caption("This name is a guess from their address. Check it before adding them.", true));
+		if (p.Nickname.Length > 0) naming.Children.Add(Ui.Caption("They sign their mail as " + p.Nickname + ".", true));
+		head.Children.Add(naming);
 		panel.Children.Add(head);
 		panel.Children.Add(new TextBox { Text = string.Join(", ", p.Addresses), Style = Ui.Selectable, FontSize = Ui.CaptionSize, TextWrapping = TextWrapping.Wrap, Margin = new(0, 6, 0, 0) });
 		var facts = $"{p.Sent} sent to them, {p.Received} from them";

@@ -86,13 +86,13 @@ internal class PeopleInMailWindow : Window
     /// <summary>The contact stores that are ready.</summary>
     public List<string> ContactAccounts => w.Ready("contacts");
 
-    public int StartingIndex(string settings)
+    public int StartingIndex(string saved)
     {
         var accounts = ContactAccounts;
         // The account that opened the window wins when it is a ready contact store; otherwise the
         // saved setting is used. If neither is in the list, IndexOf gives -1 and the first store
         // is chosen.
-        return Math.Max(0, accounts.IndexOf(accounts.Contains(OpenedFrom) ? OpenedFrom : settings));
+        return Math.Max(0, accounts.IndexOf(accounts.Contains(OpenedFrom) ? OpenedFrom : saved));
     }
 
     private void Show(string key)

@@ -142,7 +142,7 @@ internal class PeopleSettingsPanel : ScrollViewer
 				addNow.IsEnabled = matches.Count > 0;
 			}
 
-			void Rules()
+			void RuleChanged()
 			{
 				// Kept in step with the same test made when the group is first drawn.
 				either.Visibility = r.MinSent > 0 && r.MinReceived > 0 ? Visibility.Visible : Visibility.Collapsed;
@@ -155,20 +155,20 @@ internal class PeopleSettingsPanel : ScrollViewer
 
 			// Either way of meeting the two bars is offered, and it is only asked once both
 			// are set.
-			group.Children.Add(Number("At least this many messages sent to them", (int)r.MinSent, 0, n => { r.MinSent = n; Rules(); }));
-			group.Children.Add(Number("At least this many messages from them", (int)r.MinReceived, 0, n => { r.MinReceived = n; Rules(); }));
-			either.SelectionChanged += (_, _) => { r.Either = either.SelectedIndex == 0; Rules(); };
+			group.Children.Add(Number("At least this many messages sent to them", (int)r.MinSent, 0, n => { r.MinSent = n; RuleChanged(); }));
+			group.Children.Add(Number("At least this many messages from them", (int)r.MinReceived, 0, n => { r.MinReceived = n; RuleChanged(); }));
+			either.SelectionChanged += (_, _) => { r.Either = either.SelectedIndex == 0; RuleChanged(); };
 			group.Children.Add(either);
-			group.Children.Add(Number("Of the messages from them, at least this many replies to yours", (int)r.MinReplies, 0, n => { r.MinReplies = n; Rules(); }));
+			group.Children.Add(Number("Of the messages from them, at least this many replies to yours", (int)r.MinReplies, 0, n => { r.MinReplies = n; RuleChanged(); }));
 
 			// Separated by commas, matched where a domain is written or at the end of an
 			// address.
 			TextBox domains = new() { Text = string.Join(", ", r.Domains), Margin = new Thickness(0, 4, 0, 0) };
-			domains.LostFocus += (_, _) => { r.Domains = PeopleInMailWindow.SplitLists(domains.Text).ToList(); Rules(); };
+			domains.LostFocus += (_, _) => { r.Domains = PeopleInMailWindow.SplitLists(domains.Text).ToList(); RuleChanged(); };
 			group.Children.Add(new TextBlock { Text = "Only people at these domains, separated by commas, or blank for everyone", Foreground = Ui.Secondary, FontSize = Ui.CaptionSize, Margin = new Thickness(0, 8, 0, 0) });
 			group.Children.Add(domains);
-			group.Children.Add(Tick("Not people at free mail services", r.NotPublicMail, on => { r.NotPublicMail = on; Rules(); }));
-			group.Children.Add(Tick("Only people met in a calendar event", r.Met, on => { r.Met = on; Rules(); }));
+			group.Children.Add(Tick("Not people at free mail services", r.NotPublicMail, on => { r.NotPublicMail = on; RuleChanged(); }));
+			group.Children.Add(Tick("Only people met in a calendar event", r.Met, on => { r.Met = on; RuleChanged(); }));
 
 			// Where a person who passes ends up.
 			WrapPanel destination = new() { Margin = new Thickness(0, 8, 0, 0) };
@@ -178,11 +178,11 @@ internal class PeopleSettingsPanel : ScrollViewer
 			foreach (string a in contactAccounts) account.Items.Add(new ComboBoxItem { Content = a, Tag = a });
 			account.SelectedIndex = Math.Max(0, 1 + contactAccounts.IndexOf(r.Account));
 			if (r.Account.Length == 0) account.SelectedIndex = 0;
-			account.SelectionChanged += (_, _) => { r.Account = Ui.Chosen(account, ""); Rules(); };
+			account.SelectionChanged += (_, _) => { r.Account = Ui.Chosen(account, ""); RuleChanged(); };
 			destination.Children.Add(account);
 			TextBox lists = new() { Text = string.Join(", ", r.Lists), Width = 240, Margin = new Thickness(8, 0, 0, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center,
 				ToolTip = "Lists for this rule, or blank for the lists above" };
-			lists.LostFocus += (_, _) => { r.Lists = PeopleInMailWindow.SplitLists(lists.Text).ToList(); Rules(); };
+			lists.LostFocus += (_, _) => { r.Lists = PeopleInMailWindow.SplitLists(lists.Text).ToList(); RuleChanged(); };
 			destination.Children.Add(lists);
 			group.Children.Add(destination);
 			group.Children.Add(sentence);
@@ -272,8 +272,8 @@ internal class PeopleSettingsPanel : ScrollViewer
 		string account = r.Account.Length > 0 ? r.Account : settings.Account.Length > 0 ? settings.Account : "the account's contacts";
 		// Empty rule lists fall back to the lists typed above, read straight from the box so the
 		// sentence shows unsaved text too.
-		string[] made = r.Lists.Count > 0 ? r.Lists.ToArray() : PeopleInMailWindow.SplitLists(listNames.Text);
-		string where = made.Length == 0 ? account : string.Join(" and ", made) + " in " + account;
+		string[] lists = r.Lists.Count > 0 ? r.Lists.ToArray() : PeopleInMailWindow.SplitLists(listNames.Text);
+		string where = lists.Length == 0 ? account : string.Join(" and ", lists) + " in " + account;
 		return who + " are added to " + where + " without asking.";
 	}
 

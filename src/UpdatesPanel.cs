@@ -44,17 +44,17 @@ internal sealed class UpdatesPanel : DockPanel
         this.d = d;
         this.w = w;
 
-        var dir = new StackPanel();
-        dir.Children.Add(Ui.Caption("New details for people already in your contacts, taken from their recent email signatures. Tick the ones to put on the contact cards and accept them. Ignore one and it is not offered again.", false));
+        var top = new StackPanel();
+        top.Children.Add(Ui.Caption("New details for people already in your contacts, taken from their recent email signatures. Tick the ones to put on the contact cards and accept them. Ignore one and it is not offered again.", false));
         foreach (var s in new[] { "Closest first", "Most recent first", "Most mail first", "Most sent to them", "Most from them", "By name" })
             order.Items.Add(new ComboBoxItem { Content = s });
         order.SelectedIndex = 0;
         order.SelectionChanged += async (_, _) => await Load();
-        dir.Children.Add(order);
-        dir.Children.Add(problem);
-        dir.Children.Add(said);
-        DockPanel.SetDock(dir, Dock.Top);
-        Children.Add(dir);
+        top.Children.Add(order);
+        top.Children.Add(problem);
+        top.Children.Add(said);
+        DockPanel.SetDock(top, Dock.Top);
+        Children.Add(top);
 
         var footer = new DockPanel { Margin = new Thickness(0, 6, 0, 0) };
         acceptSelected = Ui.Button("Accept Selected", () => Accept(updates.Where(u => ticked.Contains(Key(u))).ToList()));
@@ -191,7 +191,7 @@ internal sealed class UpdatesPanel : DockPanel
 
             var detail = new StackPanel();
             detail.Children.Add(new TextBlock { Text = PeopleInMailWindow.FieldName(u.Field), Foreground = Ui.Secondary, FontSize = Ui.CaptionSize });
-            var said = new WrapPanel();
+            var values = new WrapPanel();
             // With no current value there is nothing to cross out or point from, so only the new
             // value shows.
             if (u.Current.Length > 0)
@@ -200,12 +200,12 @@ internal sealed class UpdatesPanel : DockPanel
                 // Struck through only when the new value takes the old one's place; otherwise the
                 // old value stays next to it.
                 if (u.Replaces) was.TextDecorations = TextDecorations.Strikethrough;
-                said.Children.Add(was);
-                said.Children.Add(new TextBlock { Text = "→", Foreground = Ui.Secondary, Margin = new Thickness(0, 0, 6, 0) });
+                values.Children.Add(was);
+                values.Children.Add(new TextBlock { Text = "→", Foreground = Ui.Secondary, Margin = new Thickness(0, 0, 6, 0) });
             }
             // A TextBox with a selectable style so the offered value can be copied.
-            said.Children.Add(new TextBox { Text = u.Value, Style = Ui.Selectable, TextWrapping = TextWrapping.Wrap });
-            detail.Children.Add(said);
+            values.Children.Add(new TextBox { Text = u.Value, Style = Ui.Selectable, TextWrapping = TextWrapping.Wrap });
+            detail.Children.Add(values);
             detail.Children.Add(Ui.Caption(u.Source, true));
             if (u.MayRemove)
             {
