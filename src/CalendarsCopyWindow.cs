@@ -149,16 +149,16 @@ internal class CalendarsCopyWindow : CopyKindWindow
         calendars.Visibility = some.IsChecked == true ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
         // A dedicated event is the choice of an event chosen in the
         // Calendar: the range dates no longer count for anything.
-        var selected = selectedOne.IsChecked != true;
-        dates.Visibility = selected ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+        var datesApply = selectedOne.IsChecked != true;
+        dates.Visibility = datesApply ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
         // "all" is the answer when nothing is selected, so an empty box behaves as "Any date".
-        var after = dates.Chosen("all");
-        datesRow.Visibility = selected && after != "all"
+        var range = dates.Chosen("all");
+        datesRow.Visibility = datesApply && range != "all"
             ? System.Windows.Visibility.Visible
             : System.Windows.Visibility.Collapsed;
         // The "to" word and the second picker only show for "between". "onwards" shows just the
         // first date.
-        untilWord.Visibility = until.Visibility = after == "between" ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+        untilWord.Visibility = until.Visibility = range == "between" ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
     }
 
     private List<MigrationCalendar> Copied()
@@ -286,14 +286,14 @@ internal class CalendarsCopyWindow : CopyKindWindow
         }
         else
         {
-            var after = dates.Chosen("all");
-            if (after != "all")
+            var range = dates.Chosen("all");
+            if (range != "all")
             {
                 // Dates go as yyyy-MM-dd in the invariant culture, so the locale never changes
                 // them. A cleared picker sends an empty string.
                 request.EventsFrom = since.SelectedDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) ?? "";
             }
-            if (after == "between")
+            if (range == "between")
             {
                 request.EventsTo = until.SelectedDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) ?? "";
             }

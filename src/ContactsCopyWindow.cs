@@ -90,10 +90,10 @@ internal class ContactsCopyWindow : CopyKindWindow
             // Ticks are keyed by resource name, which is what the request sends, not the shown
             // name.
             groupTicks[g.ResourceName] = tick;
-            var n = new TextBlock { Text = g.Count.ToString("N0"), Foreground = Ui.Secondary,
+            var count = new TextBlock { Text = g.Count.ToString("N0"), Foreground = Ui.Secondary,
                 VerticalAlignment = VerticalAlignment.Center };
-            DockPanel.SetDock(n, Dock.Right);
-            row.Children.Add(n);
+            DockPanel.SetDock(count, Dock.Right);
+            row.Children.Add(count);
             row.Children.Add(tick);
             groups.Children.Add(row);
         }
