@@ -92,7 +92,7 @@ internal class FoundPeoplePanel : DockPanel
 			filter.Children.Add(scope);
 		}
 		filter.Children.Add(search);
-		filter.Children.Add(Ui.IconButton("\uE895", $"Read new mail and count everyone again", async () =>
+		filter.Children.Add(Ui.IconButton("\uE895", "Read new mail and count everyone again", async () =>
 		{
 			// Reads the mail again before reloading, so the counts and the people listed can
 			// change.

@@ -61,9 +61,8 @@ internal class LinkedInPanel : DockPanel
         DockPanel.SetDock(first, Dock.Top);
         _ = Children.Add(first);
         var bottom = new WrapPanel { Margin = new Thickness(0, 6, 0, 0) };
-        var n = w.Status.People;
         foreach (var name in d.ContactAccounts) _ = account.Items.Add(new ComboBoxItem { Content = name, Tag = name });
-        account.SelectedIndex = d.StartingIndex(n.Account);
+        account.SelectedIndex = d.StartingIndex(w.Status.People.Account);
         _ = bottom.Children.Add(new TextBlock { Text = "Into", Foreground = Ui.Secondary, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 8, 0) });
         _ = bottom.Children.Add(account);
         _ = bottom.Children.Add(listNames);
@@ -222,7 +221,7 @@ internal class LinkedInPanel : DockPanel
     private async void Import()
     {
         var t = matched;
-        var acct = Ui.Chosen<string>(account, "");
+        var acct = Ui.Chosen(account, "");
         // Nothing is sent without a match result and an account name.
         if (t == null || acct.Length == 0) return;
         // Rows matched to an existing contact go to that contact's own account and resource so it

@@ -210,11 +210,10 @@ internal sealed class UpdatesPanel : DockPanel
             if (u.MayRemove)
             {
                 // The old value can be taken off the contact as well. Off by default.
-                var k = Key(u);
-                var box = new CheckBox { Content = "Remove " + u.Current + " as well", IsChecked = removeOld.Contains(k), FontSize = Ui.CaptionSize };
+                var box = new CheckBox { Content = "Remove " + u.Current + " as well", IsChecked = removeOld.Contains(id), FontSize = Ui.CaptionSize };
                 // Stored by offer key, so the choice survives redraws and reloads until the offer
                 // is gone.
-                box.Click += (_, _) => { if (box.IsChecked == true) removeOld.Add(k); else removeOld.Remove(k); };
+                box.Click += (_, _) => { if (box.IsChecked == true) removeOld.Add(id); else removeOld.Remove(id); };
                 detail.Children.Add(box);
             }
             row.Children.Add(detail);
