@@ -25,7 +25,7 @@ internal class AddinPane : DockPanel
 {
     private readonly MainWindow w;
     private readonly Dictionary<int, (Window, WebView2)> dialogs = [];
-    public string Addin { get; }
+    public string AddinId { get; }
     // Null for a message being read. For a message being written, this is the compose window,
     // which answers what the editor holds now and where a stored file is.
     private readonly AddinCompose? compose;
@@ -52,7 +52,7 @@ internal class AddinPane : DockPanel
         this.email = email;
         this.messageID = messageID;
         this.compose = compose;
-        Addin = addin.Id;
+        AddinId = addin.Id;
         Children.Add(web);
         // A message being written opens the add-in's compose page, if it has one. A pane that
         // cannot start says why in the problem bar, rather than staying blank without a word.
@@ -269,12 +269,12 @@ internal class AddinPane : DockPanel
                 // The worker holds the attachment's bytes, and hands them over in the
                 // shape Office.js delivers a file in
                 var which = Text(p, "id");
-                var item2 = await w.Ask(v => WorkerApi.AddinAttachmentAsync(v, new AddinAttachmentRequest
+                var attachment = await w.Ask(v => WorkerApi.AddinAttachmentAsync(v, new AddinAttachmentRequest
                 {
                     Email = email, Id = messageID, Attachment = which
                 }));
-                if (item2 == null) throw new Exception("That attachment is not here.");
-                return new JsonObject { ["format"] = item2.Format, ["content"] = item2.Content };
+                if (attachment == null) throw new Exception("That attachment is not here.");
+                return new JsonObject { ["format"] = attachment.Format, ["content"] = attachment.Content };
             }
             case "reply":
             {
