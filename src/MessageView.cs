@@ -17,9 +17,9 @@ using Size = System.Windows.Size;
 // The text is shown in WebView2 when the machine has it and selectable plain text when it does not.
 class MessageView : System.Windows.Controls.DockPanel
 {
-    public MessageView(MainWindow w, string email, Reading m, List<string> imagesAsk, long conversation = 0)
+    public MessageView(MainWindow w, string email, Reading m, List<string> imagesAsk, long count = 0)
     {
-        Build(w, email, m, imagesAsk, conversation);
+        Build(w, email, m, imagesAsk, count);
     }
 
     // Controls the window places above the subject.
@@ -238,7 +238,7 @@ class MessageView : System.Windows.Controls.DockPanel
         }
     }
 
-    void Build(MainWindow w, string email, Reading m, List<string> imagesAsk, long conversation)
+    void Build(MainWindow w, string email, Reading m, List<string> imagesAsk, long count)
     {
         // The header: the controls, the subject, the sender, the recipients and the answers.
         StackPanel head = new() { Margin = new Thickness(24, 10, 24, 10) };
@@ -266,14 +266,14 @@ class MessageView : System.Windows.Controls.DockPanel
         // The name and the date share a line; when the line is too narrow the date drops
         // beneath the name rather than being cut.
         StackPanel name = new();
-        DockPanel head1 = new();
+        DockPanel nameAndDate = new();
         TextBlock when = new() { Text = Format.DayAndTime(local), Foreground = Ui.Secondary, Margin = new Thickness(12, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center };
         DockPanel.SetDock(when, Dock.Right);
-        head1.Children.Add(when);
+        nameAndDate.Children.Add(when);
         // On every resize the date's natural width is measured again. If the row cannot hold it
         // plus a reserve of Ui.Font(140) for the name, the date docks beneath the name and loses
         // its left gap.
-        head1.SizeChanged += (_, e) =>
+        nameAndDate.SizeChanged += (_, e) =>
         {
             // Measuring against infinity gives the width the date wants, whatever its current
             // dock.
@@ -319,8 +319,8 @@ class MessageView : System.Windows.Controls.DockPanel
             DockPanel.SetDock(icon, Dock.Right);
             nameRow.Children.Insert(0, icon);
         }
-        head1.Children.Add(nameRow);
-        name.Children.Add(head1);
+        nameAndDate.Children.Add(nameRow);
+        name.Children.Add(nameAndDate);
         name.Children.Add(new TextBox { Text = Avatars.Address(m.From), Foreground = Ui.Secondary, Style = Ui.Selectable });
         // When there is a concern its reasons are spelled out beneath the address.
         if (concern)
@@ -336,8 +336,8 @@ class MessageView : System.Windows.Controls.DockPanel
         }
 
         // Every name in To and Cc, folded into one line until the full list is asked for.
-        List<string> yards = AddressField.Split(m.To + "," + m.Cc);
-        if (yards.Count > 0)
+        List<string> recipients = AddressField.Split(m.To + "," + m.Cc);
+        if (recipients.Count > 0)
         {
             TextBox full = new()
             {
@@ -348,11 +348,11 @@ class MessageView : System.Windows.Controls.DockPanel
                 Visibility = Visibility.Collapsed,
             };
             // The account address is lowered before comparing, so its case does not matter.
-            bool yours = yards.Any(x => Avatars.Address(x) == email.ToLowerInvariant());
-            List<string> yard = yards.Where(x => Avatars.Address(x) != email.ToLowerInvariant()).ToList();
-            string target = yours ? "you" : (yard.Count > 0 ? NameOf(yard[0]) : "");
+            bool yours = recipients.Any(x => Avatars.Address(x) == email.ToLowerInvariant());
+            List<string> otherRecipients = recipients.Where(x => Avatars.Address(x) != email.ToLowerInvariant()).ToList();
+            string target = yours ? "you" : (otherRecipients.Count > 0 ? NameOf(otherRecipients[0]) : "");
             // The count is of the other recipients: "to you", "to you and 4 others".
-            int others = yours ? yard.Count : yard.Count - 1;
+            int others = yours ? otherRecipients.Count : otherRecipients.Count - 1;
             string folded = "to " + target + (others > 0 ? " and " + others + " " + (others == 1 ? "other" : "others") : "");
             // A toggle between the folded line and the full list.
             Button toggle = new() { Background = System.Windows.Media.Brushes.Transparent, BorderThickness = new Thickness(0), Padding = new Thickness(0), HorizontalAlignment = System.Windows.HorizontalAlignment.Left, Cursor = System.Windows.Input.Cursors.Hand };
@@ -422,7 +422,7 @@ class MessageView : System.Windows.Controls.DockPanel
         DockPanel.SetDock(head, Dock.Top);
         Children.Add(head);
         // The number of messages in the conversation, shown when there is more than one.
-        if (conversation > 1)
+        if (count > 1)
         {
             Border banner = new()
             {
@@ -431,7 +431,7 @@ class MessageView : System.Windows.Controls.DockPanel
                 Padding = new Thickness(24, 5, 24, 5),
                 Child = new System.Windows.Controls.TextBlock
                 {
-                    Text = $"{conversation:N0} messages in this conversation",
+                    Text = $"{count:N0} messages in this conversation",
                     Foreground = Ui.Secondary,
                     FontSize = Ui.Font(12),
                 },
@@ -474,19 +474,19 @@ class MessageView : System.Windows.Controls.DockPanel
             Lantario.LantarioHtmlView web = MessageView.Page(w, email);
             // Remote pictures are hidden unless the rule shows them, and the offer to show them
             // is made when the rule asks.
-            string box = m.Images.Length > 0 ? m.Images : "ask";
+            string rule = m.Images.Length > 0 ? m.Images : "ask";
             // Without senders to ask about, the offer is for the message's own sender.
-            List<string> cal = imagesAsk.Count > 0 ? imagesAsk : [m.From];
+            List<string> senders = imagesAsk.Count > 0 ? imagesAsk : [m.From];
             // The offer goes into the header, which is already docked, so it appears beneath the
             // answers. Pressing Show Images reloads the same page with the permissive policy.
-            if (m.Remote && box == "ask") { ImagesOffer(w, head, cal, async () => { await Show(web, page, true); }); }
+            if (m.Remote && rule == "ask") { ImagesOffer(w, head, senders, async () => { await Show(web, page, true); }); }
             // The web view is added after every docked child, so, as the DockPanel's last child,
             // it fills whatever space the header, banner and attachments leave.
             Children.Add(web);
             // Show is not awaited, so the view is built and returned while the page loads. Remote
             // pictures load only when the message has them and the rule says "show"; otherwise the
             // policy blocks them until the offer is taken.
-            _ = Show(web, page, m.Remote && box == "show");
+            _ = Show(web, page, m.Remote && rule == "show");
             // Returning here keeps the plain text box from being added as a second body.
             return;
         }
