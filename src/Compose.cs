@@ -70,7 +70,7 @@ class Compose : Window
 		attached = new();
 		// names maps an attachment's path to the name it is shown and sent with, for files whose
 		// path does not say their name.
-		foreach (var (n, p) in this.draft.Names) names[n] = p;
+		foreach (var (path, name) in this.draft.Names) names[path] = name;
 		foreach (var f in this.draft.Files) files.Add(f);
 
 		var heads = new Grid { Margin = new(12, 12, 12, 6) };
@@ -513,12 +513,12 @@ class Compose : Window
 		{
 			// For a 680 by 560 window, this moves it 20.4 right and 16.8 − 24 = −7.2 down, and
 			// shrinks it to 639.2 by 526.4.
-			var right = ActualWidth; var bottom = ActualHeight;
+			var width = ActualWidth; var height = ActualHeight;
 			// Settling a little and ever so slightly smaller, as paper that is being taken away would.
-			BeginAnimation(LeftProperty, new DoubleAnimation(Left + right * 0.03, time) { EasingFunction = easing });
-			BeginAnimation(TopProperty, new DoubleAnimation(Top + bottom * 0.03 - 24, time) { EasingFunction = easing });
-			BeginAnimation(WidthProperty, new DoubleAnimation(right * 0.94, time) { EasingFunction = easing });
-			BeginAnimation(HeightProperty, new DoubleAnimation(bottom * 0.94, time) { EasingFunction = easing });
+			BeginAnimation(LeftProperty, new DoubleAnimation(Left + width * 0.03, time) { EasingFunction = easing });
+			BeginAnimation(TopProperty, new DoubleAnimation(Top + height * 0.03 - 24, time) { EasingFunction = easing });
+			BeginAnimation(WidthProperty, new DoubleAnimation(width * 0.94, time) { EasingFunction = easing });
+			BeginAnimation(HeightProperty, new DoubleAnimation(height * 0.94, time) { EasingFunction = easing });
 		}
 		if (!Motion.Reduced)
 		{
@@ -693,14 +693,14 @@ class Compose : Window
 			if (date.SelectedDate is not { } day || !TimeSpan.TryParse(time.Text, out var at) ||
 				at < TimeSpan.Zero || at >= TimeSpan.FromDays(1))
 			{ problem.Text = "Choose a day, and a time such as 09:30."; return; }
-			var send = day.Date + at;
+			var sendAt = day.Date + at;
 			// The time must be more than a minute ahead. The day and time are read as local time.
-			if (send <= DateTime.Now.AddMinutes(1))
+			if (sendAt <= DateTime.Now.AddMinutes(1))
 			{ problem.Text = "Choose a time at least a minute from now."; return; }
 			win.Close();
 			// DateTimeOffset applies this machine's local offset, so the worker receives an
 			// absolute instant in Unix milliseconds.
-			Send(new DateTimeOffset(send).ToUnixTimeMilliseconds());
+			Send(new DateTimeOffset(sendAt).ToUnixTimeMilliseconds());
 		});
 		ok.IsDefault = true;
 		buttons.Children.Add(ok);
@@ -713,10 +713,10 @@ class Compose : Window
 	{
 		// The identities of this message's account first, then those of every other account of
 		// this device that is ready for mail; an account that does not answer offers none.
-		var behind = w.Ready("mail").Where(e => e != email).ToList();
+		var otherAccounts = w.Ready("mail").Where(e => e != email).ToList();
 		// This account's identities are asked for first, so senders[0], shown when there is
 		// nothing to choose, is always one of its own.
-		foreach (var account in new[] { email }.Concat(behind))
+		foreach (var account in new[] { email }.Concat(otherAccounts))
 		{
 			var list = await w.Ask(v => WorkerApi.IdentitiesAsync(v, new IdentitiesRequest { Email = account }));
 			if (list != null) senders.AddRange(list.Select(id => (account, id)));
