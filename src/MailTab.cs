@@ -331,8 +331,8 @@ public partial class MainWindow
     List<Row> Chosen() => messages.SelectedItems.OfType<MessageItem>().Select(i => i.Row).ToList();
 
     // Shows the effect at once and then asks the worker. Rows that leave the list slide away
-    // toward n (1 right, -1 left).
-    async void Act(List<Row> chosen, string action, string label, bool undoable, int n)
+    // toward one side (1 right, -1 left).
+    async void Act(List<Row> chosen, string action, string label, bool undoable, int toward)
     {
         var mark = UndoMark;
         var shown = items.OfType<MessageItem>().Where(i => chosen.Contains(i.Row)).ToList();
@@ -348,7 +348,7 @@ public partial class MainWindow
             };
             messages.SelectedItem = then;
             if (then == null) { reading.Content = null; read = null; }
-            RowMotion.SlideAway(shown.Select(i => messages.ItemContainerGenerator.ContainerFromItem(i)).OfType<ListBoxItem>(), n, () =>
+            RowMotion.SlideAway(shown.Select(i => messages.ItemContainerGenerator.ContainerFromItem(i)).OfType<ListBoxItem>(), toward, () =>
             {
                 foreach (var i in shown) { items.Remove(i); rows.Remove(i.Row); }
                 // A heading left with no rows under it goes too.
