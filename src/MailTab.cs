@@ -181,12 +181,11 @@ public partial class MainWindow
         boxes.Items.Clear();
         void Heading(string text)
         {
-            var header = new ListBoxItem
+            boxes.Items.Add(new ListBoxItem
             {
                 Content = new TextBlock { Text = text, Foreground = Ui.Secondary, FontSize = Ui.Font(11), FontWeight = FontWeights.SemiBold },
                 IsEnabled = false, Margin = new Thickness(2, 10, 2, 1),
-            };
-            boxes.Items.Add(header);
+            });
         }
         void Entry(Mailbox box, int depth = 0)
         {
