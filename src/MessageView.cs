@@ -386,7 +386,7 @@ class MessageView : System.Windows.Controls.DockPanel
             {
                 Text = "Purged from " + gone + ". This copy was kept by vellenor.",
                 Foreground = Ui.Caution,
-                FontSize = Ui.Font(12),
+                FontSize = Ui.CaptionSize,
                 TextWrapping = TextWrapping.Wrap,
                 Margin = new Thickness(6, 0, 0, 0),
             });
@@ -433,7 +433,7 @@ class MessageView : System.Windows.Controls.DockPanel
                 {
                     Text = $"{count:N0} messages in this conversation",
                     Foreground = Ui.Secondary,
-                    FontSize = Ui.Font(12),
+                    FontSize = Ui.CaptionSize,
                 },
             };
             DockPanel.SetDock(banner, Dock.Top);
