@@ -3,7 +3,7 @@ namespace Vellenor;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 
-// Requests that no window sends yet have no fields here: their fields follow from their first caller.
+// Requests that no window sends have no fields here.
 
 public sealed class AnswerRequest
 {
