@@ -21,7 +21,7 @@ public sealed class MigrationPreviewRequest
     public bool Mail { get; set; }
 
     /// <summary>
-    /// The list lists in this class start empty rather than null, so code reading a message that
+    /// The lists in this class start empty rather than null, so code reading a message that
     /// leaves them out can iterate them without a null check. Any null handling beyond that depends
     /// on the converter named here.
     /// </summary>
