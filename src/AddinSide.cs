@@ -54,7 +54,7 @@ internal class AddinSide : DockPanel
         hide.Padding = new Thickness(8, 1, 8, 1);
         DockPanel.SetDock(hide, Dock.Right);
         header.Children.Add(hide);
-        var what = Ui.Labelled("\uEA86", addin.Name);
+        var what = Ui.Labelled(Glyph.Addin, addin.Name);
         what.VerticalAlignment = VerticalAlignment.Center;
         // Only if the label's second child is text; a long name ends in an ellipsis.
         if (what.Children[1] is TextBlock label) { label.FontWeight = FontWeights.SemiBold; label.TextTrimming = TextTrimming.CharacterEllipsis; }
@@ -77,7 +77,7 @@ internal class AddinSide : DockPanel
         // This is declared before it is assigned so the lambda can use it as the menu's
         // placement target.
         var button = null as Button;
-        button = Ui.IconButton("\uEA86", "Open an add-in", () =>
+        button = Ui.IconButton(Glyph.Addin, "Open an add-in", () =>
         {
             if (w.Addins.Count == 1) { toggle(w.Addins[0]); return; }
             var menu = new ContextMenu { PlacementTarget = button };

@@ -93,7 +93,7 @@ internal class AddinsPanel : StackPanel
             DockPanel.SetDock(remove, Dock.Right);
             line.Children.Add(remove);
             // A puzzle piece in the icon font.
-            var piece = Ui.Icon("\uEA86", 14, Ui.Secondary);
+            var piece = Ui.Icon(Glyph.Addin, 14, Ui.Secondary);
             piece.VerticalAlignment = VerticalAlignment.Top;
             piece.Margin = new Thickness(0, 7, 8, 0);
             DockPanel.SetDock(piece, Dock.Left);

@@ -46,9 +46,9 @@ internal sealed class CalendarTab : DockPanel
 
         var head = new DockPanel { Margin = new Thickness(12, 8, 12, 4) };
         var moves = new StackPanel { Orientation = Orientation.Horizontal };
-        moves.Children.Add(Ui.IconButton("\uE76B", "Back", () => Move(-1)));
+        moves.Children.Add(Ui.IconButton(Glyph.Back, "Back", () => Move(-1)));
         moves.Children.Add(Ui.Button("Today", () => { day = DateTime.Today; Load(); }));
-        moves.Children.Add(Ui.IconButton("\uE76C", "Forward", () => Move(1)));
+        moves.Children.Add(Ui.IconButton(Glyph.Forward, "Forward", () => Move(1)));
         DockPanel.SetDock(moves, Dock.Left);
         head.Children.Add(moves);
 
@@ -66,7 +66,7 @@ internal sealed class CalendarTab : DockPanel
             chip.Checked += (_, _) => { Appearance.CalendarSpan = span; Appearance.Save(); Load(); };
             right.Children.Add(chip);
         }
-        add = Ui.Button("New Event", New, "\uE710");
+        add = Ui.Button("New Event", New, Glyph.Add);
         add.IsEnabled = false;
         right.Children.Add(add);
         DockPanel.SetDock(right, Dock.Right);

@@ -45,17 +45,17 @@ class CommandPalette : Window
 
     static string IconFor(string command) => command switch
     {
-        "compose" => "\uE70F", "reply" => "\uE97A", "replyAll" => "\uE8C2", "forward" => "\uE72D",
-        "archive" => "\uE7B8", "trash" => "\uE74D", "spam" => "\uE733", "star" => "\uE734",
-        "read" => "\uE8C3", "unread" => "\uE715", "search" => "\uE721",
-        "go:inbox" => "\uE80F", "go:starred" => "\uE735", "go:sent" => "\uE724",
+        "compose" => Glyph.Compose, "reply" => Glyph.Reply, "replyAll" => Glyph.ReplyAll, "forward" => Glyph.ForwardMail,
+        "archive" => "\uE7B8", "trash" => Glyph.Delete, "spam" => "\uE733", "star" => "\uE734",
+        "read" => "\uE8C3", "unread" => Glyph.Mail, "search" => Glyph.Search,
+        "go:inbox" => "\uE80F", "go:starred" => Glyph.Star, "go:sent" => "\uE724",
         "go:drafts" => "\uE8A5", "go:all" => "\uE8F1",
-        "tab:mail" => "\uE8BD", "tab:contacts" => "\uE716", "tab:calendar" => "\uE787", "tab:files" => "\uE723",
+        "tab:mail" => "\uE8BD", "tab:contacts" => Glyph.People, "tab:calendar" => Glyph.Calendar, "tab:files" => Glyph.Attach,
         "subscriptions" => "\uE8EC", "rules" => "\uE71C", "encryption" => "\uE72E",
-        "pdf" => "\uE749", "pdfs" => "\uE8C8", "programs" => "\uE943",
-        "copy" => "\uE8C8", "copyContacts" => "\uE8FA", "people" => "\uE716",
-        "copyCalendars" => "\uE163", "sync" => "\uE895",
-        "shortcuts" => "\uE765", "settings" => "\uE713", "images" => "\uE91B", "addins" => "\uEA86",
+        "pdf" => Glyph.Print, "pdfs" => "\uE8C8", "programs" => "\uE943",
+        "copy" => "\uE8C8", "copyContacts" => Glyph.AddPerson, "people" => Glyph.People,
+        "copyCalendars" => Glyph.Calendar2, "sync" => Glyph.Sync,
+        "shortcuts" => "\uE765", "settings" => Glyph.Settings, "images" => "\uE91B", "addins" => Glyph.Addin,
         _ => "\uE756",
     };
 
@@ -231,7 +231,7 @@ class CommandPalette : Window
             }
             foreach (var f in found.Folders)
             {
-                Row(f.Path, several ? (f.Account.Length > 0 ? f.Account : "All accounts") : "", () => w.OpenFound(f.Account, f.Mailbox), "\uE8B7");
+                Row(f.Path, several ? (f.Account.Length > 0 ? f.Account : "All accounts") : "", () => w.OpenFound(f.Account, f.Mailbox), Glyph.Folder);
             }
             if (found.People.Count > 0)
             {
@@ -241,7 +241,7 @@ class CommandPalette : Window
             {
                 // A person without a name is listed by address, and the address then is not
                 // repeated on the right.
-                Row(p.Name.Length > 0 ? p.Name : p.Address, p.Name.Length > 0 ? p.Address : "", () => w.ShowPerson(p.Address), "\uE77B");
+                Row(p.Name.Length > 0 ? p.Name : p.Address, p.Name.Length > 0 ? p.Address : "", () => w.ShowPerson(p.Address), Glyph.Contact);
             }
             if (found.Messages.Count > 0)
             {
@@ -251,7 +251,7 @@ class CommandPalette : Window
             {
                 Row(Format.Subject(m.Subject),
                     string.Join(", ", new[] { m.Sender, m.Day }.Where(x => x.Length > 0)),
-                    () => w.OpenFound(m.Account, m.Mailbox), "\uE715");
+                    () => w.OpenFound(m.Account, m.Mailbox), Glyph.Mail);
             }
         }
 

@@ -146,7 +146,7 @@ class Compose : Window
 		DockPanel.SetDock(buttons, Dock.Right);
 		var toolbox = new WrapPanel();
 		// The toolbox: attaching files, putting things into the message, and the add-ins.
-		toolbox.Children.Add(Ui.IconButton("\uE723", "Attach files", () =>
+		toolbox.Children.Add(Ui.IconButton(Glyph.Attach, "Attach files", () =>
 		{
 			var dialog = new Microsoft.Win32.OpenFileDialog { Multiselect = true };
 			if (dialog.ShowDialog(this) ?? false) { files.AddRange(dialog.FileNames); ShowFiles(); }
@@ -154,10 +154,10 @@ class Compose : Window
 		// Putting something into the message, and what is kept for writing the same thing again:
 		// free times found in the connected accounts, and one of a list that is kept on the worker.
 		insertButton = null!;
-		insertButton = Ui.Button("Insert", () => ShowInsert(insertButton), "\uE710");
+		insertButton = Ui.Button("Insert", () => ShowInsert(insertButton), Glyph.Add);
 		if (insertButton.Content is StackPanel sp)
 		{
-			var arrow = Ui.Icon("\uE70D", 9, null);
+			var arrow = Ui.Icon(Glyph.Down, 9, null);
 			arrow.Margin = new(6, 0, 0, 0);
 			sp.Children.Add(arrow);
 		}
@@ -327,7 +327,7 @@ class Compose : Window
 			closing.Children.Add(cancel);
 			return;
 		}
-		var delete = Ui.IconButton("\uE74D", "Delete this draft", async () =>
+		var delete = Ui.IconButton(Glyph.Delete, "Delete this draft", async () =>
 		{
 			autosave.Stop();
 			var request = new DeleteDraftRequest { Email = email, DraftId = draft.DraftId };
@@ -773,7 +773,7 @@ class Compose : Window
 		{
 			var label = names.TryGetValue(path, out var n) ? n : Path.GetFileName(path);
 			var chip = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-			chip.Children.Add(Ui.Labelled("\uE723", label, Ui.Secondary));
+			chip.Children.Add(Ui.Labelled(Glyph.Attach, label, Ui.Secondary));
 			var remove = Ui.IconButton("\uE711", "Remove " + label, () =>
 			{
 				files.Remove(path); ShowFiles();

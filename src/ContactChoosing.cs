@@ -16,7 +16,7 @@ internal static class ContactChoosing
     public static FrameworkElement Line(string text)
     {
         var panel = new DockPanel { Margin = new Thickness(0, 2, 0, 2) };
-        var icon = Ui.Icon("\uE716", Ui.Font(12), Ui.Caution);
+        var icon = Ui.Icon(Glyph.People, Ui.Font(12), Ui.Caution);
         icon.VerticalAlignment = VerticalAlignment.Top;
         icon.Margin = new Thickness(0, 2, 6, 0);
         DockPanel.SetDock(icon, Dock.Left);

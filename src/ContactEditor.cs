@@ -106,7 +106,7 @@ class ContactEditor : StackPanel {
         moreButton = Ui.Button("More Name Fields", () => {
             more.Visibility = Visibility.Visible;
             moreButton.Visibility = Visibility.Collapsed;
-        }, "\uE70D");
+        }, Glyph.Down);
         moreButton.ToolTip = "Show the middle name, prefix, suffix and nickname";
         moreButton.HorizontalAlignment = HorizontalAlignment.Left;
         moreButton.Background = Brushes.Transparent;

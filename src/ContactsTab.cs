@@ -48,7 +48,7 @@ internal sealed class ContactsTab : Grid
         ((TextBlock)copy.Content).Text = "Copy to ▾";
         copy.ToolTip = "Copy or move the chosen contacts to another account";
         var buttons = new StackPanel { Orientation = Orientation.Horizontal };
-        buttons.Children.Add(Ui.Button("New Contact", New, "\uE8FA"));
+        buttons.Children.Add(Ui.Button("New Contact", New, Glyph.AddPerson));
         buttons.Children.Add(copy);
         foreach (var top in new UIElement[] { buttons, note, waiting })
         {

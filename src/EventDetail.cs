@@ -100,9 +100,9 @@ class EventDetail : Popup
         // The organiser is shown only when the event carries a reply state, which is also what
         // makes the reply buttons appear.
         if (e.Organizer != "" && e.Response != "")
-            Line("\uE77B", "Organised by " + e.Organizer);
+            Line(Glyph.Contact, "Organised by " + e.Organizer);
         if (e.Attendees.Count > 0)
-            Line("\uE716", e.Attendees.Take(5).Concat(e.Attendees.Count > 5 ? [$"and {e.Attendees.Count - 5} more"] : Array.Empty<string>()).ToArray());
+            Line(Glyph.People, e.Attendees.Take(5).Concat(e.Attendees.Count > 5 ? [$"and {e.Attendees.Count - 5} more"] : Array.Empty<string>()).ToArray());
         // A negative reminder means none; zero is still shown.
         if (e.Reminder >= 0)
             Line("\uEA8F", "Reminder " + CalendarText.Reminder(e.Reminder).ToLowerInvariant());

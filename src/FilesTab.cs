@@ -26,7 +26,7 @@ internal class FilesTab : Grid
     /// English name the accessibility tree shows.</summary>
     public static readonly (string tag, string label, string glyph)[] Kinds =
     [
-        ("", "All Files", "\uE723"), ("pictures", "Pictures", "\uE91B"),
+        ("", "All Files", Glyph.Attach), ("pictures", "Pictures", "\uE91B"),
         ("pdfs", "PDFs", "\uEA90"), ("documents", "Documents", "\uE8A5"),
         ("spreadsheets", "Spreadsheets", "\uE80A"),
         ("presentations", "Presentations", "\uE786"),

@@ -92,7 +92,7 @@ internal class FoundPeoplePanel : DockPanel
 			filter.Children.Add(scope);
 		}
 		filter.Children.Add(search);
-		filter.Children.Add(Ui.IconButton("\uE895", "Read new mail and count everyone again", async () =>
+		filter.Children.Add(Ui.IconButton(Glyph.Sync, "Read new mail and count everyone again", async () =>
 		{
 			// Reads the mail again before reloading, so the counts and the people listed can
 			// change.
@@ -214,7 +214,7 @@ internal class FoundPeoplePanel : DockPanel
 			await BarChanged();
 		}
 		less = Ui.IconButton("\uE738", "Fewer", async () => await Bump(-step));
-		more = Ui.IconButton("\uE710", "More", async () => await Bump(step));
+		more = Ui.IconButton(Glyph.Add, "More", async () => await Bump(step));
 		foreach (var button in new[] { less, more })
 		{
 			button.Padding = new(4, 1, 4, 1);

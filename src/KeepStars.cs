@@ -67,7 +67,7 @@ sealed class KeepStars : ContentControl
         // Only when stars would be left behind; otherwise there is nothing to keep.
         if (preview != null && preview.Starred > 0)
         {
-            var notice = Ui.Notice("\uE8D9", preview.StarredNote, Ui.Button("Keep Stars", () => Choose(true)));
+            var notice = Ui.Notice(Glyph.Unstar, preview.StarredNote, Ui.Button("Keep Stars", () => Choose(true)));
             notice.Margin = new Thickness(0);
             Content = notice;
             return;

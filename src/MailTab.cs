@@ -214,8 +214,8 @@ public partial class MainWindow
     static string Glyph(string kind) => kind switch
     {
         "inbox" => "\uE80F", "starred" => "\uE734", "sent" => "\uE724", "drafts" => "\uE8A5",
-        "all" => "\uE8F1", "important" => "\uE8C9", "deleted" or "trash" => "\uE74D", "spam" => "\uE730",
-        _ => "\uE8B7",
+        "all" => "\uE8F1", "important" => "\uE8C9", "deleted" or "trash" => Vellenor.Glyph.Delete, "spam" => "\uE730",
+        _ => Vellenor.Glyph.Folder,
     };
 
     // The sidebar marks the mailbox that is open.
@@ -285,8 +285,8 @@ public partial class MainWindow
         total = found.Total;
         Fill();
         listState.Content = items.Count > 0 ? null
-            : m.Box.Kind == "search" ? States.Empty("\uE721", "No messages match", "Try other words, or fewer.")
-            : States.Empty("\uE715", "Nothing here", "Messages in " + m.Box.Name + " are listed here.");
+            : m.Box.Kind == "search" ? States.Empty(Vellenor.Glyph.Search, "No messages match", "Try other words, or fewer.")
+            : States.Empty(Vellenor.Glyph.Mail, "Nothing here", "Messages in " + m.Box.Name + " are listed here.");
         // A single conversation opened from elsewhere is shown at once.
         if (m.Box.Kind == "thread" && messages.SelectedItem == null && items.OfType<MessageItem>().FirstOrDefault() is { } only)
             messages.SelectedItem = only;
@@ -394,7 +394,7 @@ public partial class MainWindow
     {
         var bar = new StackPanel { Orientation = Orientation.Horizontal };
         if (item.CanArchive) bar.Children.Add(Ui.IconButton("\uE7B8", "Archive", () => Palette("archive")));
-        if (item.CanTrash) bar.Children.Add(Ui.IconButton("\uE74D", "Delete", () => Palette("trash")));
+        if (item.CanTrash) bar.Children.Add(Ui.IconButton(Vellenor.Glyph.Delete, "Delete", () => Palette("trash")));
         bar.Children.Add(Ui.IconButton("\uE730", "Report Spam", () => Palette("spam")));
         bar.Children.Add(Ui.IconButton(item.ReadGlyph, item.ReadWords, () => Palette("toggleRead")));
         bar.Children.Add(Ui.IconButton(item.StarGlyph, item.StarWords, () => Palette("star")));
@@ -534,7 +534,7 @@ public partial class MainWindow
         Put(star, Dock.Right);
         head.AppendChild(star);
         var clip = new FrameworkElementFactory(typeof(TextBlock));
-        clip.SetValue(TextBlock.TextProperty, "\uE723");
+        clip.SetValue(TextBlock.TextProperty, Vellenor.Glyph.Attach);
         clip.SetValue(TextBlock.FontFamilyProperty, Ui.IconFont);
         clip.SetValue(TextBlock.ForegroundProperty, Ui.Secondary);
         clip.SetValue(FrameworkElement.MarginProperty, new Thickness(6, 2, 0, 0));

@@ -74,11 +74,11 @@ public sealed class MessageItem : INotifyPropertyChanged
     public string Words { get; private set; } = "";
 
     // The read mark is a glyph.
-    public string ReadGlyph => Unread ? "\uE8C3" : "\uE715";
+    public string ReadGlyph => Unread ? "\uE8C3" : Glyph.Mail;
 
     public string ReadWords => Unread ? "Mark as Read" : "Mark as Unread";
 
-    public string StarGlyph => Starred ? "\uE735" : "\uE734";
+    public string StarGlyph => Starred ? Glyph.Star : "\uE734";
 
     public string StarWords => Starred ? "Unstar" : "Star";
 

@@ -199,7 +199,7 @@ class MessageView : System.Windows.Controls.DockPanel
             Children =
             {
                 new System.Windows.Controls.TextBlock { Text = "Always or Never Show Images", Margin = new Thickness(0, 0, 6, 0) },
-                Ui.Icon("\uE70D", 9),
+                Ui.Icon(Glyph.Down, 9),
             },
         };
         always.ToolTip = "Stop asking about images from a sender, from their domain, or from everyone.";
@@ -310,7 +310,7 @@ class MessageView : System.Windows.Controls.DockPanel
         bool concern = check.Verdict == "fail" || check.Warning.Length > 0;
         if (concern || check.Verdict == "pass")
         {
-            System.Windows.Controls.TextBlock icon = Ui.Icon(concern ? "\uE7BA" : "\uE930", 13,
+            System.Windows.Controls.TextBlock icon = Ui.Icon(concern ? Glyph.Warning : "\uE930", 13,
                 concern ? Ui.Critical : Ui.Success);
             icon.Margin = new Thickness(6, 0, 0, 0);
             // Empty parts are dropped, so there is no stray space when only one of them is set.
@@ -381,7 +381,7 @@ class MessageView : System.Windows.Controls.DockPanel
             string? service = w.Status.Accounts.FirstOrDefault(a => a.Email == email)?.Service;
             gone = service is { Length: > 0 } ? service : "Gmail";
             StackPanel notice = new() { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(0, 6, 0, 0) };
-            notice.Children.Add(Ui.Icon("\uE74D", 12, Ui.Caution));
+            notice.Children.Add(Ui.Icon(Glyph.Delete, 12, Ui.Caution));
             notice.Children.Add(new System.Windows.Controls.TextBlock
             {
                 Text = "Purged from " + gone + ". This copy was kept by vellenor.",
@@ -408,11 +408,11 @@ class MessageView : System.Windows.Controls.DockPanel
                     Answer reply = await w.Ask(v => WorkerApi.AnswerAsync(v, new AnswerRequest { Email = email, Id = m.Id, Kind = kind }));
                     if (reply != null) { new Compose(w, email, reply).Show(); }
                 },
-                kind == "reply" ? "\uE97A" : kind == "replyAll" ? "\uE8C2" : kind == "forward" ? "\uE72D" : "\uE70F"));
+                kind == "reply" ? Glyph.Reply : kind == "replyAll" ? Glyph.ReplyAll : kind == "forward" ? Glyph.ForwardMail : Glyph.Compose));
         }
         if (LantarioWeb.HasWebView)
         {
-            answers.Children.Add(Ui.Button("Save as PDF…", () => SavePDF(w, email, m.Thread, m.Subject), "\uE749"));
+            answers.Children.Add(Ui.Button("Save as PDF…", () => SavePDF(w, email, m.Thread, m.Subject), Glyph.Print));
         }
         head.Children.Add(answers);
         // The prepared page is preferred, and the raw HTML is used when there is none.

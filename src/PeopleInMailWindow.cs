@@ -10,10 +10,10 @@ internal class PeopleInMailWindow : Window
 {
     // The sidebar's parts: key, title and glyph.
     private static readonly (string Key, string Title, string Icon)[] Parts =
-        [("people", "People", "\uE716"), ("businesses", "Businesses", "\uE80F"),
-         ("updates", "Updates", "\uE895"), ("linkedin", "LinkedIn", "\uE71B"),
-         ("added", "Added by vellenor", "\uE735"),
-         ("setaside", "Set aside", "\uE735"), ("settings", "Settings", "\uE713")];
+        [("people", "People", Glyph.People), ("businesses", "Businesses", "\uE80F"),
+         ("updates", "Updates", Glyph.Sync), ("linkedin", "LinkedIn", "\uE71B"),
+         ("added", "Added by vellenor", Glyph.Star),
+         ("setaside", "Set aside", Glyph.Star), ("settings", "Settings", Glyph.Settings)];
 
     private readonly MainWindow w;
     private readonly System.Windows.Controls.ListBox sidebar = new() { BorderThickness = new Thickness(0), Width = 190 };

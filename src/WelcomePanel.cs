@@ -35,7 +35,7 @@ internal class WelcomePanel : ScrollViewer
         // slot is never empty.
         ImageSource? image = AppIcon();
         FrameworkElement logo = image is null
-            ? Ui.Icon("\uE715", 72, Ui.Accent)
+            ? Ui.Icon(Glyph.Mail, 72, Ui.Accent)
             : new System.Windows.Controls.Image { Source = image, Width = 96, Height = 96 };
         logo.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
         panel.Children.Add(logo);
