@@ -98,7 +98,7 @@ public partial class MainWindow : Lantario.LantarioWindow
                     // go: opens one of the mailboxes of the accounts shown, or of the first ready one.
                     if (!c.StartsWith("go:")) break;
                     // An open mailbox decides which accounts the jump targets.
-                    var accounts = mailbox?.Item1;
+                    var accounts = mailbox?.Accounts;
                     if (accounts == null)
                     {
                         var readyAccounts = Ready("mail");

@@ -52,7 +52,7 @@ public class LantarioApp : WpfApplication
     /// or balloon press can be routed back by id and index. A later Notify with the same id
     /// replaces the entry.
     /// </summary>
-    readonly Dictionary<string, (Action, List<(string, Action)>)> notified = [];
+    readonly Dictionary<string, (Action pressed, List<(string text, Action action)> buttons)> notified = [];
     const string RunKey = @"Software\Microsoft\Windows\CurrentVersion\Run";
 
     public LantarioApp(LantarioAppOptions options)
@@ -624,8 +624,8 @@ public class LantarioApp : WpfApplication
         // A notification this process does not know, such as one from before a restart, just opens
         // the program.
         if (!notified.TryGetValue(id, out var n)) { Activate(); return; }
-        if (i >= 0 && i < n.Item2.Count) n.Item2[i].Item2();
-        else if (n.Item1 != null) n.Item1();
+        if (i >= 0 && i < n.buttons.Count) n.buttons[i].action();
+        else if (n.pressed != null) n.pressed();
         else Activate();
     }
 
