@@ -24,7 +24,7 @@ namespace Vellenor;
 internal class AddinPane : DockPanel
 {
     private readonly MainWindow w;
-    private readonly Dictionary<int, (Window, WebView2)> dialogs = [];
+    private readonly Dictionary<int, (Window window, WebView2 view)> dialogs = [];
     public string AddinId { get; }
     // Null for a message being read. For a message being written, this is the compose window,
     // which answers what the editor holds now and where a stored file is.
@@ -309,7 +309,7 @@ internal class AddinPane : DockPanel
             case "closeDialog":
                 // An unknown number is ignored. Closing fires `Closed`, which removes the entry
                 // and tells the pane.
-                if (dialogs.TryGetValue((int)Number(p, "id"), out var open)) open.Item1.Close();
+                if (dialogs.TryGetValue((int)Number(p, "id"), out var open)) open.window.Close();
                 return null;
             // Only reached for a message being read; a message being written answers these above.
             case "setSubject" or "insert" or "attach":

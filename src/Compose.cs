@@ -91,7 +91,7 @@ class Compose : Window
 			Visibility = Visibility.Collapsed, Margin = new(0, 0, 0, 4) };
 		to.Changed += () => LocalTimeLine.Fill(w, localTime, to.Text);
 		LocalTimeLine.Fill(w, localTime, to.Text);
-		var rows = new (string, FrameworkElement)[] {
+		var rows = new (string name, FrameworkElement field)[] {
 			("From", fromRow), ("To", to), ("", localTime), ("Cc", cc), ("Bcc", bcc), ("Subject", subject)
 		};
 		// The two more fields, kept hidden while they are not wanted, and shown when the draft
@@ -100,21 +100,21 @@ class Compose : Window
 		for (var i = 0; i < rows.Length; i++)
 		{
 			heads.RowDefinitions.Add(new());
-			var label = new TextBlock { Text = rows[i].Item1, Foreground = Ui.Secondary,
+			var label = new TextBlock { Text = rows[i].name, Foreground = Ui.Secondary,
 				Margin = new(0, 3, 10, 3), VerticalAlignment = VerticalAlignment.Center };
-			rows[i].Item2.Margin = new(0, 2, 0, 2);
-			AutomationProperties.SetName(rows[i].Item2, rows[i].Item1);
-			Grid.SetRow(label, i); Grid.SetRow(rows[i].Item2, i);
-			Grid.SetColumn(rows[i].Item2, 1);
+			rows[i].field.Margin = new(0, 2, 0, 2);
+			AutomationProperties.SetName(rows[i].field, rows[i].name);
+			Grid.SetRow(label, i); Grid.SetRow(rows[i].field, i);
+			Grid.SetColumn(rows[i].field, 1);
 			// The To row alone keeps to column 1, leaving column 2 free for the Cc Bcc button in
 			// the same row.
-			if (i != 1) Grid.SetColumnSpan(rows[i].Item2, 2);
-			heads.Children.Add(label); heads.Children.Add(rows[i].Item2);
+			if (i != 1) Grid.SetColumnSpan(rows[i].field, 2);
+			heads.Children.Add(label); heads.Children.Add(rows[i].field);
 			// The Cc and Bcc rows, with their labels.
 			if (i is 3 or 4)
 			{
-				copies.Add(label); copies.Add(rows[i].Item2);
-				if (!more) label.Visibility = rows[i].Item2.Visibility = Visibility.Collapsed;
+				copies.Add(label); copies.Add(rows[i].field);
+				if (!more) label.Visibility = rows[i].field.Visibility = Visibility.Collapsed;
 			}
 		}
 

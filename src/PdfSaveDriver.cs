@@ -37,7 +37,7 @@ static class PdfSaveDriver
     }
 
     static async Task<PDFPages?> Next(MainWindow w) =>
-        (await w.TryAsk<PDFPages>(v => WorkerApi.PdfSaveNextAsync(v, new PdfSaveNextRequest { Count = 4 }))).Item1;
+        (await w.TryAsk<PDFPages>(v => WorkerApi.PdfSaveNextAsync(v, new PdfSaveNextRequest { Count = 4 }))).value;
 
     static async Task Draw(MainWindow w)
     {
