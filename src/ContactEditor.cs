@@ -277,7 +277,7 @@ class ContactEditor : StackPanel {
         string placeholder, params string[] types) {
         Children.Add(Ui.Heading(title));
         var box = new StackPanel();
-        var rows = new List<(ComboBox, TextBox)>();
+        var rows = new List<(ComboBox kind, TextBox value)>();
         void Add(Typed v) {
             var options = types.ToList();
             var current = v?.Type ?? "";
@@ -314,8 +314,8 @@ class ContactEditor : StackPanel {
         Children.Add(add);
         // Rows with a blank value are dropped on save; an empty list is a valid result.
         keep.Add(() => set(rows
-            .Where(r => r.Item2.Text.Trim() != "")
-            .Select(r => new Typed { Value = r.Item2.Text.Trim(), Type = r.Item1.SelectedItem as string ?? "" })
+            .Where(r => r.value.Text.Trim() != "")
+            .Select(r => new Typed { Value = r.value.Text.Trim(), Type = r.kind.SelectedItem as string ?? "" })
             .ToList()));
     }
 
@@ -334,7 +334,7 @@ class ContactEditor : StackPanel {
     void Addresses() {
         Children.Add(Ui.Heading("Addresses"));
         var box = new StackPanel();
-        var rows = new List<(ComboBox, Dictionary<string, TextBox>)>();
+        var rows = new List<(ComboBox kind, Dictionary<string, TextBox> parts)>();
         string[] kinds = ["home", "work", "other"];
         void Add(Address a) {
             // A null address stands for a new, empty row.
@@ -389,14 +389,14 @@ class ContactEditor : StackPanel {
         add.HorizontalAlignment = HorizontalAlignment.Left;
         Children.Add(add);
         keep.Add(() => c.Addresses = rows
-            .Where(r => r.Item2.Values.Any(t => t.Text.Trim() != ""))
+            .Where(r => r.parts.Values.Any(t => t.Text.Trim() != ""))
             .Select(r => new Address {
-                Type = r.Item1.SelectedItem as string ?? "home",
-                Street = r.Item2["street"].Text.Trim(),
-                City = r.Item2["city"].Text.Trim(),
-                Region = r.Item2["region"].Text.Trim(),
-                PostalCode = r.Item2["postalCode"].Text.Trim(),
-                Country = r.Item2["country"].Text.Trim()
+                Type = r.kind.SelectedItem as string ?? "home",
+                Street = r.parts["street"].Text.Trim(),
+                City = r.parts["city"].Text.Trim(),
+                Region = r.parts["region"].Text.Trim(),
+                PostalCode = r.parts["postalCode"].Text.Trim(),
+                Country = r.parts["country"].Text.Trim()
             }).ToList());
     }
 

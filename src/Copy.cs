@@ -75,7 +75,7 @@ internal static class Copying
 
 	/// <summary>Start a migration, and return the worker's own words when it will not.</summary>
 	public static async System.Threading.Tasks.Task<string> Quick(MainWindow w, StartMigrationRequest s) =>
-		(await w.TryAsk(v => WorkerApi.StartMigrationAsync(v, s))).Item2;
+		(await w.TryAsk(v => WorkerApi.StartMigrationAsync(v, s))).error;
 
 	/// <summary>What one account copies into another's contacts: the listed contacts with
 	/// their groups and photos, moved when asked, and Starred kept when asked.</summary>
@@ -93,7 +93,7 @@ internal static class Copying
 		// The preview is recast from the same request that Contacts builds, so it asks about
 		// exactly the copy that would be sent, with Starred not kept.
 		var r = Format.Recast<MigrationPreviewRequest>(Contacts(from, to, ids, move));
-		var p = (await w.TryAsk(v => WorkerApi.MigrationPreviewAsync(v, r))).Item1;
+		var p = (await w.TryAsk(v => WorkerApi.MigrationPreviewAsync(v, r))).value;
 		// When the worker gives no preview, nothing is reported lost.
 		return p == null ? (0, "") : (p.Starred, p.StarredNote);
 	}

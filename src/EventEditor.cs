@@ -370,7 +370,7 @@ internal class EventEditor : Window
         save.IsEnabled = false;
         // The undo mark is taken before the save so the offered undo covers this change.
         long mark = w.UndoMark;
-        string? error = (await w.TryAsk(v => WorkerApi.SaveEventAsync(v, req))).Item2;
+        string? error = (await w.TryAsk(v => WorkerApi.SaveEventAsync(v, req))).error;
         if (error != null) { problem.Text = error; save.IsEnabled = true; return; }
         // The dialog closes before the page reloads, and the undo offer comes last, once the
         // reloaded page shows the saved event.
