@@ -37,7 +37,7 @@ class ImagesPanel : StackPanel
         // Kept choices are named only when something other than the default was set: a mode
         // besides asking, or any sender on either list.
         var decided = (p.Mode.Length > 0 && p.Mode != "ask") || p.Allow.Count > 0 || p.Deny.Count > 0;
-        return $"Every message shows its images from the web, and no message offers to show them." +
+        return "Every message shows its images from the web, and no message offers to show them." +
                (decided ? " The choices of which senders to show and which to hide are kept, and they apply again when asking is switched on." : "");
     }
 

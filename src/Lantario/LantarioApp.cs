@@ -657,7 +657,7 @@ public class LantarioApp : WpfApplication
 
             StringBuilder xml = new(
                     $"<toast launch=\"{Esc(key)}|-1\">" +
-                    $"<visual><binding template=\"ToastGeneric\">" +
+                    "<visual><binding template=\"ToastGeneric\">" +
                     $"<text>{Esc(title)}</text>");
             if (body.Length > 0) xml.Append($"<text>{Esc(body)}</text>");
             xml.Append("</binding></visual>");
