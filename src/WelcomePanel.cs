@@ -123,7 +123,7 @@ internal class WelcomePanel : ScrollViewer
             {
                 Text = "Use Microsoft for a Microsoft 365 work or school account, or an Outlook.com, Hotmail or Live account.",
                 Foreground = Ui.Secondary,
-                FontSize = Ui.Font(12),
+                FontSize = Ui.CaptionSize,
                 TextWrapping = TextWrapping.Wrap,
                 TextAlignment = TextAlignment.Center,
                 MaxWidth = 440,
