@@ -477,7 +477,7 @@ internal static class Ui
 	{
 		// The negative right margin takes back the right margin each card built by FactCard
 		// carries, so the last column lines up with the edge.
-		var grid = new UniformGrid { Columns = cards.Length, Margin = new Thickness(0, S3, -12, 0) };
+		var grid = new UniformGrid { Columns = cards.Length, Margin = new Thickness(0, S3, -S3, 0) };
 		foreach (var c in cards) grid.Children.Add(c);
 		// Columns is recomputed from the width on every resize: a 1300-wide grid with least 400
 		// gives 3 columns, 700 gives 1; the result never drops below 1 or rises above the card
