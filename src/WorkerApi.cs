@@ -1102,7 +1102,7 @@ public static class WorkerApi
     public static Task<Palette> PaletteAsync(this LantarioClient lantario, PaletteRequest request) => lantario.PaletteAsync(request, default);
 
     /// <summary>
-    /// The colour palette.
+    /// What the command palette finds for its text: folders, people and messages.
     /// </summary>
     public static async Task<Palette> PaletteAsync(this LantarioClient lantario, PaletteRequest request, CancellationToken cancel)
     {
