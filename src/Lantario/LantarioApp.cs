@@ -230,7 +230,7 @@ public class LantarioApp : WpfApplication
         // Centred on the cursor, but held 8 units inside the work area so it never runs off either
         // edge.
         SmallView.Left = Math.Clamp(X - SmallView.Width / 2, Area.Left + 8, Area.Right - SmallView.Width - 8);
-        // by where the icon is; Area.bottom is above the taskbar
+        // by where the icon is; Area.Bottom is above the taskbar
         SmallView.Top = Y > Area.Top + Area.Height / 2
             ? Area.Bottom - SmallView.Height - 8
             : Area.Top + 8;

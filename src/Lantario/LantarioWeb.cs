@@ -182,7 +182,7 @@ namespace Lantario {
             Content = text;
         }
 
-        /// <summary>The plain text, where there is no view — nil otherwise.</summary>
+        /// <summary>The plain text, where there is no view — null otherwise.</summary>
         public string? Text => text?.Text;
 
         /// <summary>Show a body.  On the plain-text rung it reads the markup down to text; see
