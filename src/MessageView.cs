@@ -243,7 +243,7 @@ class MessageView : System.Windows.Controls.DockPanel
         // The header: the controls, the subject, the sender, the recipients and the answers.
         StackPanel head = new() { Margin = new Thickness(24, 10, 24, 10) };
         head.Children.Add(Actions);
-        head.Children.Add(new TextBox { Text = Format.Subject(m.Subject), FontSize = Ui.Font(20), FontWeight = System.Windows.FontWeights.SemiBold, Style = Ui.Selectable, TextWrapping = TextWrapping.Wrap });
+        head.Children.Add(new TextBox { Text = Format.Subject(m.Subject), FontSize = Ui.TitleSize, FontWeight = System.Windows.FontWeights.SemiBold, Style = Ui.Selectable, TextWrapping = TextWrapping.Wrap });
         DateTime local = Format.Local(m.Date);
         // The sender's avatar is at the left, and it is a button that shows everything about
         // the person.

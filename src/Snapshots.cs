@@ -67,7 +67,7 @@ sealed class Snapshots : Expander
             left.Children.Add(new TextBlock
             {
                 Text = $"{snap.Messages:N0} messages" + (snap.Deleted > 0 ? $", {snap.Deleted:N0} purged" : ""),
-                Foreground = Ui.Secondary, FontSize = Ui.Font(12), Margin = new(0, 0, 8, 0),
+                Foreground = Ui.Secondary, FontSize = Ui.CaptionSize, Margin = new(0, 0, 8, 0),
                 VerticalAlignment = VerticalAlignment.Center,
             });
             left.Children.Add(new Border
@@ -119,7 +119,7 @@ sealed class Snapshots : Expander
         var row = new WrapPanel();
         row.Children.Add(new TextBox
         {
-            Text = text, Style = Ui.Selectable, TextWrapping = TextWrapping.Wrap, FontSize = Ui.Font(12),
+            Text = text, Style = Ui.Selectable, TextWrapping = TextWrapping.Wrap, FontSize = Ui.CaptionSize,
             VerticalAlignment = VerticalAlignment.Center, Margin = new(0, 0, 8, 0),
         });
         if (path.Length > 0)
