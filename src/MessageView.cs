@@ -142,7 +142,7 @@ class MessageView : System.Windows.Controls.DockPanel
             Background = Ui.Card,
             BorderBrush = Ui.CardStroke,
             BorderThickness = new Thickness(1),
-            CornerRadius = new CornerRadius(6),
+            CornerRadius = new CornerRadius(Ui.SmallRadius),
             Padding = new Thickness(10, 6, 10, 6),
             Margin = new Thickness(0, 8, 0, 0),
         };

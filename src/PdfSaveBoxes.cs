@@ -315,7 +315,7 @@ class PdfRetryNote : Border
         Child = panel;
         Padding = new Thickness(10);
         Margin = new Thickness(0, 6, 0, 0);
-        CornerRadius = new CornerRadius(6);
+        CornerRadius = new CornerRadius(Ui.SmallRadius);
         Background = Ui.CautionTint;
     }
 }

@@ -149,7 +149,7 @@ class PdfSaveWindow : Window
             Background = Ui.Card,
             BorderBrush = Ui.CardStroke,
             BorderThickness = new(1),
-            CornerRadius = new(10),
+            CornerRadius = new(Ui.CardRadius),
             Padding = new(12, 8, 12, 8),
         };
         StackPanel rows = new();
