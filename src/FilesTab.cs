@@ -41,7 +41,7 @@ internal class FilesTab : Grid
         FontWeight = FontWeights.SemiBold, FontSize = Ui.Font(15), VerticalAlignment = VerticalAlignment.Center
     };
     private readonly TextBox name = new() { Width = 180, Margin = new Thickness(0, 0, 8, 0) };
-    private readonly TextBox from = new() { Width = TileMin };
+    private readonly TextBox from = new() { Width = 150 };
     private readonly TextBlock count = new()
     { Foreground = Ui.Secondary, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(8, 0, 8, 0) };
     private readonly TextBlock empty = new()
