@@ -488,10 +488,9 @@ class Compose : Window
 			state.Text = failure ?? "The message was not sent.";
 			return;
 		}
-		long deadline;
 		// Undo is offered only when the worker queued the message in the Outbox and gave a
 		// deadline that parses as a number.
-		if (response.Outbox.Length > 0 && long.TryParse(response.UndoUntil, out deadline))
+		if (response.Outbox.Length > 0 && long.TryParse(response.UndoUntil, out long deadline))
 			w.ShowUndo(email, response.Outbox, subject.Text, deadline);
 		SentAway();
 	}
