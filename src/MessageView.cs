@@ -374,17 +374,16 @@ class MessageView : System.Windows.Controls.DockPanel
 
         // A message purged from the server is marked, naming the account's service, or Gmail
         // when none is known.
-        string gone;
         if (m.Deleted)
         {
             // The service comes from the first account with this exact address.
             string? service = w.Status.Accounts.FirstOrDefault(a => a.Email == email)?.Service;
-            gone = service is { Length: > 0 } ? service : "Gmail";
+            string purgedFrom = service is { Length: > 0 } ? service : "Gmail";
             StackPanel notice = new() { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(0, 6, 0, 0) };
             notice.Children.Add(Ui.Icon(Glyph.Delete, 12, Ui.Caution));
             notice.Children.Add(new System.Windows.Controls.TextBlock
             {
-                Text = "Purged from " + gone + ". This copy was kept by vellenor.",
+                Text = "Purged from " + purgedFrom + ". This copy was kept by vellenor.",
                 Foreground = Ui.Caution,
                 FontSize = Ui.CaptionSize,
                 TextWrapping = TextWrapping.Wrap,
