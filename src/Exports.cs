@@ -47,7 +47,7 @@ public sealed class PDFChoice
     public string Value { get; set; } = "";
 }
 
-/// <summary>Nothing reads a plan's folders yet.</summary>
+/// <summary>Nothing reads a plan's folders.</summary>
 public sealed class PDFPlanFolder
 {
 }
@@ -114,17 +114,17 @@ public sealed class Copy
     public long Date { get; set; }
 }
 
-/// <summary>Nothing reads what an export says yet.</summary>
+/// <summary>Nothing reads what an export says.</summary>
 public sealed class Exported
 {
 }
 
-/// <summary>Nothing sends this yet; its keys come with the first caller.</summary>
+/// <summary>Nothing sends this.</summary>
 public sealed class ExportMboxRequest
 {
 }
 
-/// <summary>Nothing sends this yet; its keys come with the first caller.</summary>
+/// <summary>Nothing sends this.</summary>
 public sealed class ExportTakeoutRequest
 {
 }

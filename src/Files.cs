@@ -81,7 +81,7 @@ public sealed class FilesPageRequest
     public FilesCursor? After { get; set; }
 }
 
-/// <summary>Nothing sends this yet (the Files view pages with FilesPageRequest); its keys come with the first caller.</summary>
+/// <summary>Nothing sends this (the Files view pages with FilesPageRequest).</summary>
 public sealed class FilesRequest
 {
 }
