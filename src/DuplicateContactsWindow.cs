@@ -250,10 +250,8 @@ internal class DuplicateContactsWindow : Window
         {
             string id = Id(group);
 
-            // This local hides the field of the same name; the field is reached through this.body
-            // below.
-            StackPanel body   = new();
-            body.Children.Add(new TextBlock
+            StackPanel inner  = new();
+            inner.Children.Add(new TextBlock
             {
                 Text         = group.Why,
                 Foreground   = Ui.Secondary,
@@ -324,16 +322,16 @@ internal class DuplicateContactsWindow : Window
                     Buttons();
                 };
 
-                body.Children.Add(one);
+                inner.Children.Add(one);
             }
 
-            body.Children.Add(words);
+            inner.Children.Add(words);
 
             // The last group is drawn without whatever the row adds between groups.
-            list.Children.Add(Merging.Row(tick, body, shown < groups.Count));
+            list.Children.Add(Merging.Row(tick, inner, shown < groups.Count));
         }
 
-        this.body.Content = new ScrollViewer { Content = list, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+        body.Content = new ScrollViewer { Content = list, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
         Buttons();
     }
 

@@ -157,19 +157,19 @@ class DuplicateEventsWindow : Window
             // Each group gets its own radio group name, so a choice in one group does not clear
             // the choice in another.
             var group = "events" + (n++);
-            var keep = Kept(g);
+            var kept = Kept(g);
             foreach (var ev in g.Events)
             {
                 var parts = new List<string> { ev.Summary, ev.When, ev.CalendarName };
                 if (ev.Location != "") parts.Add(ev.Location);
                 // Where the worker has fixed the event to keep, the radio buttons are shown but
                 // cannot be changed.
-                var line = new RadioButton { Content = new TextBlock { Text = string.Join(", ", parts), TextWrapping = TextWrapping.Wrap }, GroupName = group, IsChecked = ev.Ref == keep, IsEnabled = g.Keep == "", Margin = new Thickness(0, 4, 0, 0) };
+                var line = new RadioButton { Content = new TextBlock { Text = string.Join(", ", parts), TextWrapping = TextWrapping.Wrap }, GroupName = group, IsChecked = ev.Ref == kept, IsEnabled = g.Keep == "", Margin = new Thickness(0, 4, 0, 0) };
                 AutomationProperties.SetName(line, string.Join(", ", parts));
                 var r = ev.Ref;
                 // Choosing an event to keep also ticks its group, since the choice only matters
                 // for a merge.
-                line.Checked += (_, _) => { this.keep[id] = r; ticked.Add(id); tick.IsChecked = true; Buttons(); };
+                line.Checked += (_, _) => { keep[id] = r; ticked.Add(id); tick.IsChecked = true; Buttons(); };
                 inner.Children.Add(line);
             }
             stack.Children.Add(Merging.Row(tick, inner, n < groups.Count));
@@ -183,9 +183,9 @@ class DuplicateEventsWindow : Window
         var everything = (groups ?? []).Select(Id).ToList();
         // Select All acts as a toggle: when every group is already ticked, it clears them all;
         // otherwise it ticks them all. With no groups it ticks nothing.
-        var all = everything.Count > 0 && everything.All(ticked.Contains);
+        var allOn = everything.Count > 0 && everything.All(ticked.Contains);
         ticked.Clear();
-        if (!all) ticked.UnionWith(everything);
+        if (!allOn) ticked.UnionWith(everything);
         foreach (var (id, tick) in ticks) tick.IsChecked = ticked.Contains(id);
         Buttons();
     }
