@@ -18,10 +18,10 @@ internal static class CalendarText
         ? t.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture)
         : t.Minute == 0 ? Hour(t.Hour) : $"{(t.Hour % 12 == 0 ? 12 : t.Hour % 12)}:{t.Minute:00} {(t.Hour < 12 ? "am" : "pm")}";
 
-    // A whole date for the time-grid's title: "Thursday 22 May 2026".
+    // A whole date for a day's heading: "Thursday 22 May 2026".
     public static string Day(System.DateTime d) => d.ToString("dddd d MMMM yyyy", CultureInfo.CurrentCulture);
 
-    // A date short enough for a row and the strip of seven: "Thu 22 May 2026".
+    // A date short enough for the day field and a shorter title: "Thu 22 May 2026".
     public static string ShortDay(System.DateTime d, bool year = true) => d.ToString("ddd ", CultureInfo.CurrentCulture) + Format.Day(d, year);
 
     // When something is coming, for a search hit: "Today, 15:00", "Tomorrow, all day", "Mon 25 May, 14:00".

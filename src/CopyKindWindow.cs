@@ -129,7 +129,7 @@ internal abstract class CopyKindWindow : Window
         Previewed(p);
     }
 
-    // After the count is written - for windows that need the answer beyond it, like the Folders list.
+    // After the count is written - for windows that need the answer beyond it, like the Keep Stars note.
     protected virtual void Previewed(MigrationPreview p) { }
 
     // The copy that is on this page's progress: the one just started, else the one this page was

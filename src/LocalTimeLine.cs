@@ -8,7 +8,7 @@ using System.Windows.Controls;
 
 namespace Vellenor;
 
-/// The recipients' local times, on a card, for those for whom it is night.
+/// The recipients' local times, on a line, for those for whom it is night.
 /// The time zone is resolved on this machine. A missing address or a zone
 /// that will not resolve is skipped.
 internal static class LocalTimeLine
