@@ -185,10 +185,10 @@ internal class FoundPeoplePanel : DockPanel
 
 	private async Task Load()
 	{
-		var (done, note) = await w.TryAsk(v => WorkerApi.PeopleFoundAsync(v, new() { Emails = d.Emails, Filter = Filter() }));
-		// When the request fails, an empty result is drawn and the note explains why.
+		var (done, error) = await w.TryAsk(v => WorkerApi.PeopleFoundAsync(v, new() { Emails = d.Emails, Filter = Filter() }));
+		// When the request fails, an empty result is drawn and the error explains why.
 		found = done ?? new();
-		Problem(note);
+		Problem(error);
 		// Ticks are kept only for people this load returned, so a person who was filtered out, set
 		// aside or added is never acted on unseen. SelectAll and the company ticks rely on ticked
 		// being a subset of the people shown.
@@ -389,9 +389,9 @@ internal class FoundPeoplePanel : DockPanel
 
 	private void Buttons()
 	{
-		var f = (found ?? new()).People;
-		select.Visibility = f.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
-		((TextBlock)select.Content).Text = f.Count > 0 && ticked.Count == f.Count ? "Select None" : "Select All";
+		var people = (found ?? new()).People;
+		select.Visibility = people.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+		((TextBlock)select.Content).Text = people.Count > 0 && ticked.Count == people.Count ? "Select None" : "Select All";
 		var n = ticked.Count;
 		var names = PeopleInMailWindow.SplitLists(listNames.Text);
 		var words = n == 0 ? "Add to Contacts" : $"Add {n:N0} to Contacts";
@@ -400,7 +400,7 @@ internal class FoundPeoplePanel : DockPanel
 		// so it cannot be sent twice.
 		add.IsEnabled = !adding && n > 0 && account.SelectedItem != null;
 		setAside.IsEnabled = n > 0;
-		setAsideAll.IsEnabled = f.Count > 0;
+		setAsideAll.IsEnabled = people.Count > 0;
 		// A row tick can complete or break a domain's set, so every company tick is worked out
 		// again from ticked rather than kept in step by its own clicks.
 		foreach (var (tick, addresses) in companyTicks) tick.IsChecked = addresses.IsSubsetOf(ticked);
@@ -444,8 +444,8 @@ internal class FoundPeoplePanel : DockPanel
 			var unset = Ui.Button("Bring Back", async () =>
 			{
 				// Undo brings back every joined address of the person, not just the main one.
-				var (done, note) = await w.TryAsk(v => WorkerApi.SetAsidePeopleAsync(v, new() { Emails = d.Emails, Addresses = p.Addresses, Undo = true }));
-				Problem(note);
+				var (done, error) = await w.TryAsk(v => WorkerApi.SetAsidePeopleAsync(v, new() { Emails = d.Emails, Addresses = p.Addresses, Undo = true }));
+				Problem(error);
 				await Load();
 			});
 			unset.Margin = new(8, 0, 0, 0);
@@ -464,8 +464,8 @@ internal class FoundPeoplePanel : DockPanel
 				{
 					// Separates the two addresses, after which the reload may list them as two
 					// people.
-					var (done, note) = await w.TryAsk(v => WorkerApi.NotSamePersonAsync(v, new() { Emails = d.Emails, A = join.Address, B = join.With }));
-					Problem(note);
+					var (done, error) = await w.TryAsk(v => WorkerApi.NotSamePersonAsync(v, new() { Emails = d.Emails, A = join.Address, B = join.With }));
+					Problem(error);
 					await Load();
 				});
 				apart.Margin = new(8, 0, 0, 0);
@@ -541,7 +541,7 @@ internal class FoundPeoplePanel : DockPanel
 		progress.Start("");
 		// The mark is taken before the add, so the undo offered afterwards covers just this add.
 		var mark = w.UndoMark;
-		var (done, note) = await w.TryAsk(v => WorkerApi.AddFoundPeopleAsync(v, new() { People = people, Lists = PeopleInMailWindow.SplitLists(listNames.Text).ToList(), ByDomain = byDomain.IsChecked == true }));
+		var (done, error) = await w.TryAsk(v => WorkerApi.AddFoundPeopleAsync(v, new() { People = people, Lists = PeopleInMailWindow.SplitLists(listNames.Text).ToList(), ByDomain = byDomain.IsChecked == true }));
 		progress.Stop();
 		if (done is not null)
 		{
@@ -550,7 +550,7 @@ internal class FoundPeoplePanel : DockPanel
 			// Some people can fail while others are added, and both results are reported.
 			Problem(done.Problems.Count > 0 ? string.Join(" ", done.Problems) : null);
 		}
-		else Problem(note);
+		else Problem(error);
 		// The ticks are cleared whether or not the add worked, and the reload that follows redraws
 		// the rows without them.
 		ticked.Clear();
