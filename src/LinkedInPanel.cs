@@ -146,14 +146,13 @@ internal class LinkedInPanel : DockPanel
     {
         list.Children.Clear();
         if (matched == null) { Buttons(); return; }
-        var t = matched;
-        note.Text = $"{t.Matches.Count:N0} connections, {t.Export.WithEmails:N0} with an email address. Those matching a contact are added to it. The rest become new contacts. Matches by name alone, and people you set aside, are unticked for you to check.";
+        note.Text = $"{matched.Matches.Count:N0} connections, {matched.Export.WithEmails:N0} with an email address. Those matching a contact are added to it. The rest become new contacts. Matches by name alone, and people you set aside, are unticked for you to check.";
         // The partial notice goes in front of the usual note instead of replacing it.
-        if (t.Export.Partial) note.Text = $"This is the quick, first part of the export. LinkedIn sends the complete one, with your messages, within a day or so. {note.Text}";
+        if (matched.Export.Partial) note.Text = $"This is the quick, first part of the export. LinkedIn sends the complete one, with your messages, within a day or so. {note.Text}";
         note.Visibility = Visibility.Visible;
         // The own-card option is shown only when the export carries a profile.
-        profile.Visibility = t.Export.Profile != null ? Visibility.Visible : Visibility.Collapsed;
-        foreach (var m in t.Matches)
+        profile.Visibility = matched.Export.Profile != null ? Visibility.Visible : Visibility.Collapsed;
+        foreach (var m in matched.Matches)
         {
             var key = Key(m);
             var row = new DockPanel { Margin = new Thickness(0, 3, 0, 3) };
@@ -220,14 +219,13 @@ internal class LinkedInPanel : DockPanel
     /// </summary>
     private async void Import()
     {
-        var t = matched;
         var acct = Ui.Chosen(account, "");
         // Nothing is sent without a match result and an account name.
-        if (t == null || acct.Length == 0) return;
+        if (matched == null || acct.Length == 0) return;
         // Rows matched to an existing contact go to that contact's own account and resource so it
         // gets updated. All other rows go to the chosen account as new contacts, with an empty
         // resource name.
-        var chosen = t.Matches.Where(x => ticked.Contains(Key(x))).Select(x => new LinkedInChoice { Url = x.Connection.Url, Account = x.Match == "contact" ? x.Account : acct, ResourceName = x.Match == "contact" ? x.ResourceName : "" }).ToList();
+        var chosen = matched.Matches.Where(x => ticked.Contains(Key(x))).Select(x => new LinkedInChoice { Url = x.Connection.Url, Account = x.Match == "contact" ? x.Account : acct, ResourceName = x.Match == "contact" ? x.ResourceName : "" }).ToList();
         // The own card travels as a choice with the fixed URL "profile".
         if (profile.Visibility == Visibility.Visible && profile.IsChecked == true) chosen.Add(new LinkedInChoice { Url = "profile", Account = acct });
         importing = true;
