@@ -156,12 +156,12 @@ internal class PersonPanel : StackPanel
             {
                 // Starts from the person's mailbox and points its key, kind and search at this one
                 // thread.
-                var at = Format.Recast<Mailbox>(p.Mailbox);
-                at.Key = "thread:" + row.Thread;
-                at.Name = Format.Subject(row.Subject);
-                at.Kind = "thread";
-                at.Search = "thread:" + row.Thread;
-                w.OpenFound(row.Account, at);
+                var thread = Format.Recast<Mailbox>(p.Mailbox);
+                thread.Key = "thread:" + row.Thread;
+                thread.Name = Format.Subject(row.Subject);
+                thread.Kind = "thread";
+                thread.Search = "thread:" + row.Thread;
+                w.OpenFound(row.Account, thread);
             };
             Children.Add(line);
         }
