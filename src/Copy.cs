@@ -188,7 +188,7 @@ internal class CopyHowPicker : Border
 		Background = Ui.Card;
 		BorderBrush = Ui.CardStroke;
 		BorderThickness = new(1);
-		CornerRadius = new(10);
+		CornerRadius = new(Ui.CardRadius);
 		Padding = new(10);
 		Margin = new(0, 10, 0, 0);
 		var panel = new StackPanel();

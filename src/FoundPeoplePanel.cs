@@ -508,7 +508,7 @@ internal class FoundPeoplePanel : DockPanel
 			// Without a subject, the kind is shown with its first letter raised to upper case.
 			head.Children.Add(new TextBlock { Text = s.Subject.Length > 0 ? s.Subject : char.ToUpperInvariant(s.Kind[0]) + s.Kind[1..], FontWeight = FontWeights.SemiBold, FontSize = Ui.CaptionSize, TextTrimming = TextTrimming.CharacterEllipsis });
 			signatures.Children.Add(head);
-			signatures.Children.Add(new Border { Child = new TextBox { Text = s.Text, Style = Ui.Selectable, FontFamily = new("Consolas"), FontSize = Ui.CaptionSize, TextWrapping = TextWrapping.Wrap }, Background = Ui.CardFill, CornerRadius = new(6), Padding = new(8), Margin = new(0, 2, 0, 8) });
+			signatures.Children.Add(new Border { Child = new TextBox { Text = s.Text, Style = Ui.Selectable, FontFamily = new("Consolas"), FontSize = Ui.CaptionSize, TextWrapping = TextWrapping.Wrap }, Background = Ui.CardFill, CornerRadius = new(Ui.SmallRadius), Padding = new(8), Margin = new(0, 2, 0, 8) });
 		}
 		if (!hasPhoto) return;
 		var photo = await w.Ask(v => WorkerApi.FoundPhotoAsync(v, new() { Emails = d.Emails, Address = address }), _ => { });
