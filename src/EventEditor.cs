@@ -62,7 +62,7 @@ internal class EventEditor : Window
         length = end - start;
 
         var form = new StackPanel { Margin = new Thickness(20, 16, 20, 16) };
-        summary = new TextBox { Text = e?.Summary ?? "", FontSize = Ui.Font(20),
+        summary = new TextBox { Text = e?.Summary ?? "", FontSize = Ui.TitleSize,
             FontWeight = FontWeights.SemiBold, Margin = new Thickness(0, 0, 0, 6) };
         form.Children.Add(Ui.Prompted(summary, "Title"));
         var calendarRow = new StackPanel { Orientation = Orientation.Horizontal,
