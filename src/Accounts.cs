@@ -25,7 +25,7 @@ public sealed class SetEncryptedRequest
     public bool On { get; set; }
 }
 
-/// <summary>Nothing reads the state's sign-in yet.</summary>
+/// <summary>Nothing reads the state's sign-in.</summary>
 public sealed class SignIn
 {
 }
@@ -137,47 +137,47 @@ public sealed class SideStatus
     public string LastSync { get; set; } = "0001-01-01T00:00:00Z";
 }
 
-/// <summary>Nothing reads an account's backup state yet.</summary>
+/// <summary>Nothing reads an account's backup state.</summary>
 public sealed class BackupStatus
 {
 }
 
-/// <summary>Nothing reads an account's history state yet.</summary>
+/// <summary>Nothing reads an account's history state.</summary>
 public sealed class HistoryStatus
 {
 }
 
-/// <summary>Nothing reads an account's export state yet.</summary>
+/// <summary>Nothing reads an account's export state.</summary>
 public sealed class ExportStatus
 {
 }
 
-/// <summary>Nothing sends this yet; its keys come with the first caller.</summary>
+/// <summary>Nothing sends this.</summary>
 public sealed class SetBackupRequest
 {
 }
 
-/// <summary>Nothing sends this yet; its keys come with the first caller.</summary>
+/// <summary>Nothing sends this.</summary>
 public sealed class SetKeepDeletedRequest
 {
 }
 
-/// <summary>Nothing sends this yet; its keys come with the first caller.</summary>
+/// <summary>Nothing sends this.</summary>
 public sealed class SetLocationRequest
 {
 }
 
-/// <summary>Nothing sends this yet; its keys come with the first caller.</summary>
+/// <summary>Nothing sends this.</summary>
 public sealed class SetPausedRequest
 {
 }
 
-/// <summary>Nothing sends this yet; its keys come with the first caller.</summary>
+/// <summary>Nothing sends this.</summary>
 public sealed class SetRecentRequest
 {
 }
 
-/// <summary>Nothing reads a search by meaning's hits yet.</summary>
+/// <summary>Nothing reads a search by meaning's hits.</summary>
 public sealed class Nearest
 {
 }

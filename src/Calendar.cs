@@ -255,7 +255,7 @@ public sealed class FreeTimesRequest
     public long Days { get; set; }
 }
 
-/// <summary>Nothing reads a slot yet: the compose window takes FreeTimes' Text and Html.</summary>
+/// <summary>Nothing reads a slot: the compose window takes FreeTimes' Text and Html.</summary>
 public sealed class FreeSlot
 {
 }
@@ -281,12 +281,12 @@ public sealed class Occurrence
     public bool AllDay { get; set; }
 }
 
-/// <summary>Nothing sends this yet; its keys come with the first caller.</summary>
+/// <summary>Nothing sends this.</summary>
 public sealed class OccurrencesRequest
 {
 }
 
-/// <summary>Nothing sends this yet; its keys come with the first caller.</summary>
+/// <summary>Nothing sends this.</summary>
 public sealed class SearchEventsRequest
 {
 }

@@ -91,12 +91,12 @@ public sealed class ControlMigrationRequest
     public string Action { get; set; } = "";
 }
 
-/// <summary>Nothing sends this yet; its keys come with the first caller.</summary>
+/// <summary>Nothing sends this.</summary>
 public sealed class CopyNowRequest
 {
 }
 
-/// <summary>Nothing sends this yet; its keys come with the first caller.</summary>
+/// <summary>Nothing sends this.</summary>
 public sealed class StopCopyingRequest
 {
 }
